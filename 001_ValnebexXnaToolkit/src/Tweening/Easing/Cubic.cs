@@ -1,0 +1,32 @@
+namespace Valnebex.Xna.Toolkit.Tweening.Easing
+{
+    /// <summary>
+    /// 次の変化を用いて、0.0～1.0までイージングを行う
+    /// c = end - start
+    /// </summary>
+    public static class Cubic
+    {
+        /// <summary>
+        /// c·(t/d)³ + b; at t = d / 2 this gives b + c / 8.
+        /// </summary>
+        public static float EaseIn(float t, float b, float c, float d, params float[] noneOptions)
+        {
+            return c * (t /= d) * t * t + b;
+        }
+
+        public static float EaseOut(float t, float b, float c, float d, params float[] noneOptions)
+        {
+            return c * ((t = t / d - 1) * t * t + 1) + b;
+        }
+
+        /// <summary>
+        /// The in and out cubics joined at d / 2, where the value is b + c / 2.
+        /// </summary>
+        public static float EaseInOut(float t, float b, float c, float d, params float[] noneOptions)
+        {
+            if ((t /= d / 2) < 1) 
+                return c / 2 * t * t * t + b;
+            return c / 2 * ((t -= 2) * t * t + 2) + b;
+        }
+    }
+}

@@ -1,0 +1,32 @@
+namespace Skylight.Runtime {
+    /// <summary>
+    /// Stored in files as its integer value, so existing numbers must not change. None means no
+    /// area is given, while All means the whole screen.
+    /// </summary>
+    public enum AppearanceArea {
+        /// <summary>
+        /// 指定なし
+        /// </summary>
+        None = 0,
+        /// <summary>
+        /// 左側
+        /// </summary>
+        Left = 1,
+        /// <summary>
+        /// 中央
+        /// </summary>
+        Middle = 2,
+        /// <summary>
+        /// 右側
+        /// </summary>
+        Right = 3,
+        /// <summary>
+        /// 翼あり
+        /// </summary>
+        Wing = 4,
+        /// <summary>
+        /// 指定しない(全域)
+        /// </summary>
+        All = 5,
+    }
+}
