@@ -1,13 +1,13 @@
 namespace Skylight.Runtime {
     /// <summary>
-    /// Stored in files as its integer value, so existing numbers must not change. None means no
+    /// Stored in files as its integer value, so existing numbers must not change. Fixed means no
     /// area is given, while All means the whole screen.
     /// </summary>
     public enum AppearanceArea {
         /// <summary>
         /// 指定なし
         /// </summary>
-        None = 0,
+        Fixed = 0,
         /// <summary>
         /// 左側
         /// </summary>
@@ -15,7 +15,7 @@ namespace Skylight.Runtime {
         /// <summary>
         /// 中央
         /// </summary>
-        Middle = 2,
+        Center = 2,
         /// <summary>
         /// 右側
         /// </summary>
@@ -23,7 +23,7 @@ namespace Skylight.Runtime {
         /// <summary>
         /// 翼あり
         /// </summary>
-        Wing = 4,
+        Side = 4,
         /// <summary>
         /// 指定しない(全域)
         /// </summary>

@@ -42,10 +42,12 @@ namespace Valnebex.Xna.Toolkit.Components
                 if (captureCount == 0)
                     captureCount = this.CountExistFiles();
 
-                var resolveTex = new ResolveTexture2D(GraphicsDevice, GraphicsDevice.PresentationParameters.BackBufferWidth, GraphicsDevice.PresentationParameters.BackBufferHeight, 1, GraphicsDevice.PresentationParameters.BackBufferFormat);
+                var resolveTex = new Texture2D(GraphicsDevice, GraphicsDevice.PresentationParameters.BackBufferWidth, GraphicsDevice.PresentationParameters.BackBufferHeight, false, SurfaceFormat.Color);
                 try
                 {
-                    GraphicsDevice.ResolveBackBuffer(resolveTex);
+                    var backBuffer = new Color[resolveTex.Width * resolveTex.Height];
+                    GraphicsDevice.GetBackBufferData(backBuffer);
+                    resolveTex.SetData(backBuffer);
 
                     // "0000" pads to four digits, e.g. 12 gives SC-0012.png; from 10000 on the
                     // number just grows longer.
@@ -54,18 +56,18 @@ namespace Valnebex.Xna.Toolkit.Components
 
                     if (ImageFileFormat == ImageFileFormat.Bmp)
                     {
-                        resolveTex.Save(fileName, this.ImageFileFormat);
+                        Save(resolveTex, fileName, this.ImageFileFormat);
                     }
                     else
                     {
-                        var colors = new Microsoft.Xna.Framework.Graphics.Color[resolveTex.Width * resolveTex.Height];
-                        resolveTex.GetData<Microsoft.Xna.Framework.Graphics.Color>(colors);
+                        var colors = new Color[resolveTex.Width * resolveTex.Height];
+                        resolveTex.GetData<Color>(colors);
                         // Alpha is forced to 255 so the back buffer's alpha does not make the
                         // saved picture partly transparent; the BMP branch skips this.
                         for (var i = 0; i < colors.Length; ++i)
                             colors[i].A = 0xFF;
-                        resolveTex.SetData<Microsoft.Xna.Framework.Graphics.Color>( colors );
-                        resolveTex.Save(fileName, this.ImageFileFormat);
+                        resolveTex.SetData<Color>( colors );
+                        Save(resolveTex, fileName, this.ImageFileFormat);
                     }
                 }
                 finally
@@ -98,6 +100,18 @@ namespace Valnebex.Xna.Toolkit.Components
             return maxProicturenum + 1;
         }
 
+        // MonoGame writes PNG and JPEG only; every other format is saved as PNG data.
+        private static void Save( Texture2D texture, string fileName, ImageFileFormat format )
+        {
+            using ( var stream = System.IO.File.Create( fileName ) )
+            {
+                if ( format == ImageFileFormat.Jpg )
+                    texture.SaveAsJpeg( stream, texture.Width, texture.Height );
+                else
+                    texture.SaveAsPng( stream, texture.Width, texture.Height );
+            }
+        }
+
         private static string ToExt( ImageFileFormat format )
         {
             switch ( format )
@@ -126,4 +140,9 @@ namespace Valnebex.Xna.Toolkit.Components
             }
         }
     }
+
+    /// <summary>
+    /// The picture formats that ScreenCaptureComponent names its files after.
+    /// </summary>
+    public enum ImageFileFormat { Bmp, Dds, Dib, Hdr, Jpg, Pfm, Png, Ppm, Tga }
 }

@@ -21,7 +21,7 @@ namespace Valnebex.Xna.Toolkit.Debugging
         protected override void LoadContent()
         {
             SpriteBatch = new SpriteBatch( GraphicsDevice );
-            WhiteTexture = new Texture2D( GraphicsDevice, 4, 4, 1, TextureUsage.None, SurfaceFormat.Color );
+            WhiteTexture = new Texture2D( GraphicsDevice, 4, 4, false, SurfaceFormat.Color );
             var colors = new Color[this.WhiteTexture.Width * this.WhiteTexture.Height];
             for ( var i = 0; i < colors.Length; ++i )
                 colors[i] = Color.White;

@@ -12,10 +12,10 @@ namespace Valnebex.Xna.Toolkit.ParticleSystem {
     /// <summary>
     /// Additive is the default, so overlapping particles brighten the pixels behind them.
     /// </summary>
-    private SpriteBlendMode blendMode = SpriteBlendMode.Additive;
+    private BlendState blendMode = BlendState.Additive;
     private ParticleEmitter emitter;
 
-    public SpriteBlendMode BlendMode { 
+    public BlendState BlendMode { 
       get {
         return blendMode;
       }
@@ -35,7 +35,7 @@ namespace Valnebex.Xna.Toolkit.ParticleSystem {
     /// </summary>
     public BasicParticleRenderer(GraphicsDevice device) {
       spriteBatch = new SpriteBatch(device);
-      defaultTexture = new Texture2D(device, 1, 1, 1, TextureUsage.None, SurfaceFormat.Color);
+      defaultTexture = new Texture2D(device, 1, 1, false, SurfaceFormat.Color);
       defaultTexture.SetData(new Color[] { Color.White });
     }
 
@@ -53,9 +53,8 @@ namespace Valnebex.Xna.Toolkit.ParticleSystem {
         texture = defaultTexture;
       }
 
-      // Deferred draws sprites in the order they were submitted. SaveStateMode.None does not
-      // restore device state after End.
-      spriteBatch.Begin(blendMode, SpriteSortMode.Deferred, SaveStateMode.None);        
+      // Deferred draws sprites in the order they were submitted.
+      spriteBatch.Begin(SpriteSortMode.Deferred, blendMode);        
     }
 
     protected override void DrawParticle(float deltaTime, ref Particle p) {

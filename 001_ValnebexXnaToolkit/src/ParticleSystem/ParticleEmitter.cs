@@ -272,7 +272,7 @@ namespace Valnebex.Xna.Toolkit.ParticleSystem
         /// <param name="texture">The source <see cref="Texture2D"/> containing all particles for this emitter.</param>
         /// <param name="sourceRectangle">The <see cref="Rectangle"/> containing the source texture used to draw the particles.</param>
         /// <param name="origin">The <see cref="Vector2"/> representing the central point of the texture used to draw the particles. </param>
-        public void SetParticleTexture(Texture2D texture, Rectangle? sourceRectangle, Vector2? origin)
+        public void SetParticleTexture(Texture2D texture, Rectangle? sourceRectangle = null, Vector2? origin = null)
         {
             particleTexture = texture;
 

@@ -135,6 +135,11 @@ namespace Valnebex.Xna.Toolkit.Tweening
         {
         }
 
+        public Tweener(float startValue, float endValue, float duration, ITween tween)
+            : this(new float[] { startValue }, new float[] { endValue }, duration, tween)
+        {
+        }
+
         public Tweener(float startValue, float endValue, float duration, EasingFunction easingFunction)
             : this(startValue, endValue, duration,new FunctionEase(easingFunction))
         {

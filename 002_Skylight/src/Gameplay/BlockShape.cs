@@ -2,7 +2,7 @@ namespace Skylight.Gameplay
 {
 	// ブロックの形状
 	// 
-	//  Empty;
+	//  None;
 	//  
 	//  No1;
 	//  
@@ -51,7 +51,7 @@ namespace Skylight.Gameplay
 	//  □■□
 	enum BlockShape : int
 	{
-		Empty = 0, // なし
+		None = 0, // なし
 
 		No1,
 
