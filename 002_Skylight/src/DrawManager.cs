@@ -40,19 +40,19 @@ namespace Skylight
 
         public void Begin()
         {
-            SpriteBatch.Begin();
+            SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
         }
 
-        public void Begin(SpriteBlendMode blendMode)
+        public void Begin(BlendState blendMode)
         {
-            SpriteBatch.Begin(blendMode);
+            SpriteBatch.Begin(SpriteSortMode.Deferred, blendMode);
         }
 
-        public void Begin(SpriteBlendMode blendMode, SpriteSortMode sortMode)
+        public void Begin(BlendState blendMode, SpriteSortMode sortMode)
         {
-            // SaveStateMode.None leaves device state as SpriteBatch set it after End, so later
+            // SpriteBatch does not restore device state after End, so later
             // drawing must set its own states.
-            SpriteBatch.Begin(blendMode, sortMode, SaveStateMode.None);
+            SpriteBatch.Begin(sortMode, blendMode);
         }
 
         public void End()
@@ -70,9 +70,7 @@ namespace Skylight
         public void SetAllTextureFilter(int index, TextureFilter filter)
         {
             SamplerState sampler = GraphicsDevice.SamplerStates[index];
-            sampler.MagFilter = filter;
-            sampler.MinFilter = filter;
-            sampler.MipFilter = filter;
+            GraphicsDevice.SamplerStates[index] = new SamplerState { Filter = filter, AddressU = sampler.AddressU, AddressV = sampler.AddressV, AddressW = sampler.AddressW };
         }
 
         #endregion

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Storage;
 using Valnebex.Xna.Toolkit.Components;
 using Valnebex.Xna.Toolkit.Utilities;
 using Skylight.Audio;
@@ -14,10 +13,6 @@ namespace Skylight
 	/// </summary>
 	internal class GameProfile
 	{
-		/// <summary>
-		/// Combining with the personal folder gives a rooted path, so the later Combine with
-		/// TitleLocation returns this path unchanged.
-		/// </summary>
 		private readonly string FileName = Path.Combine(SkylightGame.GetPersonalFolderPath(), "savedata.sav");
 
 		private float musicVolume = 1.0f;
@@ -76,7 +71,7 @@ namespace Skylight
 		{
 			try
 			{
-				string path = System.IO.Path.Combine(StorageContainer.TitleLocation, this.FileName);
+				string path = this.FileName;
 				// The profile is serialized into memory first so the whole buffer can be scrambled
 				// before it is written. The layout is two floats followed by the ranking.
 				using (var writer = new BinaryWriter(new MemoryStream()))
@@ -100,7 +95,7 @@ namespace Skylight
 		{
 			try
 			{
-				string path = System.IO.Path.Combine(StorageContainer.TitleLocation, this.FileName);
+				string path = this.FileName;
 				if (File.Exists(path))
 				{
 					using (var reader = new BinaryReader(new MemoryStream(Decrypt(File.ReadAllBytes(path)))))

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Skylight.Gameplay;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Storage;
 using System.IO;
 
 namespace Skylight

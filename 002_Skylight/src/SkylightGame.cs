@@ -39,9 +39,6 @@ namespace Skylight
         /// <summary>グラフィックデバイスマネージャ。</summary>
         private GraphicsDeviceManager graphics;
 
-        /// <summary>フレームのタイムログを表示するコンポーネント</summary>
-        private TimeRuler timeRuler;
-
         /// <summary>
         /// 体験版であることを示すビットマップです。
         /// </summary>
@@ -111,7 +108,6 @@ namespace Skylight
             {
                 PreferredBackBufferWidth = ScreenWidth,
                 PreferredBackBufferHeight = ScreenHeight,
-                MinimumPixelShaderProfile = ShaderProfile.PS_2_0
             };
             // PreserveContents keeps the back buffer and render target contents across
             // SetRenderTarget switches instead of letting them become undefined.

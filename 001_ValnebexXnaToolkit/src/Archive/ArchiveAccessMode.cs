@@ -22,5 +22,10 @@ namespace Valnebex.Xna.Toolkit.Archive
         /// file.
         /// </summary>
         DirectFileFirst,
+
+        /// <summary>
+        /// Open the resource archive once and keep it open; only the archive is consulted.
+        /// </summary>
+        Keep,
     }
 }

@@ -6,8 +6,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using Valnebex.Xna.Toolkit;
 using Valnebex.Xna.Toolkit.Tweening;
-using Valnebex.Xna.Toolkit.Tweening.BuiltIn;
-using Valnebex.Xna.Toolkit.Management;
 using Valnebex.Xna.Toolkit.Utilities;
 
 namespace Valnebex.Xna.Toolkit.Components

@@ -406,7 +406,7 @@ namespace Skylight.Gameplay
 
             // The shadow is offset by (2, 3) with half-alpha black and is drawn before the block,
             // so the block covers it.
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             spriteBatch.GraphicsDevice.SetAllTextureFilter(0, TextureFilter.Point);
 
             blockSprite.DrawFlash(spriteBatch, Block.Shape, Block.Rotation,
@@ -426,7 +426,7 @@ namespace Skylight.Gameplay
 
             var blockSprite = Singleton<BlockSprite>.Instance;
 
-            spriteBatch.Begin(SpriteBlendMode.Additive);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
             spriteBatch.GraphicsDevice.SetAllTextureFilter(0, TextureFilter.Point);
 
             blockSprite.DrawFlash(spriteBatch, Block.Shape, Block.Rotation,

@@ -98,7 +98,7 @@ namespace Skylight.Gameplay
 
         public void Draw(GameTime gameTime, SpriteBatch spriteBatch)
         {
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             spriteBatch.Draw(texHolder, position, Color.White);
             spriteBatch.End();
 

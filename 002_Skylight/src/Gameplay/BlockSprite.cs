@@ -267,8 +267,7 @@ namespace Skylight.Gameplay
                 baseTexture.GraphicsDevice,
                 baseTexture.Width,
                 baseTexture.Height,
-                1,
-                TextureUsage.None,
+                false,
                 SurfaceFormat.Color);
             // The single mip level matches the array size to one full level of the base texture.
             var colors = new Color[flashTexture.Width * flashTexture.Height];
@@ -279,7 +278,7 @@ namespace Skylight.Gameplay
             for (int i = 0; i < colors.Length; i++) {
                 // Keeps the alpha and forces RGB to white, so the tint passed to the draw sets the
                 // flash colour.
-                colors[i] = new Color(255, 255, 255, colors[i].A);
+                colors[i] = new Color(255, 255, 255, (int)colors[i].A);
             }
 
             // Assigns the data to the texture.

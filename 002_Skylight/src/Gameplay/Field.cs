@@ -484,7 +484,7 @@ namespace Skylight.Gameplay
         {
             SpriteBatch spriteBatch = Utilities.Singleton<DrawManager>.Instance.SpriteBatch;
 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             
              
 
@@ -515,7 +515,7 @@ namespace Skylight.Gameplay
 
 
 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             // Point filtering keeps the tile pixels sharp at the scale 2.0 passed below.
             spriteBatch.GraphicsDevice.SetAllTextureFilter(0, TextureFilter.Point);
             Utilities.Singleton<BlockSprite>.Instance.DrawTiles(spriteBatch, layout, viewRect, position, 2.0f, BlockTint);
@@ -537,7 +537,7 @@ namespace Skylight.Gameplay
                 DrawManager drawManager = Utilities.Singleton<DrawManager>.Instance;
 
               
-                drawManager.Begin(SpriteBlendMode.Additive);
+                drawManager.Begin(BlendState.Additive);
                 // The +1 accounts for the extra row above the view that is built into the offset.
                 // Goal row = ViewTop gives y = (scroll - 1) * 32 + 32.
                 int line = (int)viewportOffset.Y + (startRow - ViewTop + 1) * TileSize;
@@ -563,7 +563,7 @@ namespace Skylight.Gameplay
         /// <param name="rect"></param>
         void DrawBlockBloom(GameTime gameTime, SpriteBatch spriteBatch, Vector2 pt, Rectangle rect)
         {
-            spriteBatch.Begin(SpriteBlendMode.Additive);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
 
             // The blink curve is sampled at half the game time, so its timeline runs at half
             // speed. Its value is scaled to at most 0.18 alpha.

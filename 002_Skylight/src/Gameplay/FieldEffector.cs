@@ -133,14 +133,15 @@ namespace Skylight.Gameplay
 
                 // This copies the finished back buffer at a fixed 800x600 and redraws it shifted.
                 // It must be called after everything else has been drawn.
-                using (ResolveTexture2D texture = new ResolveTexture2D(device, 800, 600, 1,
-                    device.PresentationParameters.BackBufferFormat))
+                var pixels = new Color[800 * 600];
+                device.GetBackBufferData(new Rectangle(0, 0, 800, 600), pixels, 0, pixels.Length);
+                using (Texture2D texture = new Texture2D(device, 800, 600, false, SurfaceFormat.Color))
                 {
 
-                    device.ResolveBackBuffer(texture);
+                    texture.SetData(pixels);
                     // Blend None copies the pixels as they are. The strip the offset leaves
                     // uncovered keeps the old frame's pixels.
-                    spriteBatch.Begin(SpriteBlendMode.None);
+                    spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
                     spriteBatch.Draw(texture, shakeOffset, Color.White);
                     spriteBatch.End();
                 }

@@ -384,7 +384,7 @@ namespace Skylight.Gameplay
                 float v = (float)Math.Sin(gameTime.TotalGameTime.TotalSeconds * 5) * 0.5f + 0.5f;
                 // A second additive pass of the same image, slightly larger and pulsing, gives a
                 // glow over the opaque draw.
-                drawManager.Begin(SpriteBlendMode.Additive);
+                drawManager.Begin(BlendState.Additive);
                 drawManager.SpriteBatch.Draw(that.texStageClear, destination, null, new Color(1, 1, 1, v * 0.5f), 0, origin, scale + v * 0.1f, SpriteEffects.None, 0);
                 drawManager.End();
 
@@ -461,7 +461,7 @@ namespace Skylight.Gameplay
 
                 // Addativie
                 float v = (float)Math.Sin(gameTime.TotalGameTime.TotalSeconds * 5) * 0.5f + 0.5f;
-                drawManager.Begin(SpriteBlendMode.Additive);
+                drawManager.Begin(BlendState.Additive);
                 drawManager.SpriteBatch.Draw(that.texGameOver, destination, null, new Color(1, 1, 1, v * 0.5f), 0, origin, scale + v * 0.1f, SpriteEffects.None, 0);
                 drawManager.End();
 
@@ -933,7 +933,7 @@ namespace Skylight.Gameplay
                     float x = (float)gameTime.TotalGameTime.TotalSeconds;
                     float v = (float)Math.Cos(x * 5.0f) * 0.5f + 0.5f;
 
-                    drawManager.Begin(SpriteBlendMode.Additive);
+                    drawManager.Begin(BlendState.Additive);
                     drawManager.FillRectangle(new Rectangle(0, (int)screenPos.Y, 512, 32), new Color(0.5f, 0.9f, 0, v * 0.8f));
                     drawManager.End();
                 }

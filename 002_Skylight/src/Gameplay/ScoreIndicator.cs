@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -61,12 +60,12 @@ namespace Skylight.Gameplay
 				Color flashColor = new Color(color, alpha);
 				SpriteBatch batch = drawer.SpriteBatch;
 
-				batch.Begin(SpriteBlendMode.AlphaBlend);
+				batch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 				drawer.SetAllTextureFilter(0, TextureFilter.Point);
 				batch.DrawString(font, text, position, new Color(128, 128, 128, 128), 0.0f, origin, 0.75f, SpriteEffects.None, 0.0f);
 				batch.End();
 
-				batch.Begin(SpriteBlendMode.Additive);
+				batch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
 				drawer.SetAllTextureFilter(0, TextureFilter.Point);
 				batch.DrawString(font, text, position, 
 					flashColor, 

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -59,15 +58,13 @@ namespace Skylight.Gameplay
 			var vp = drawer.GraphicsDevice.Viewport;
 			var sb = drawer.SpriteBatch;
 
-			drawer.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred);
+			drawer.Begin(BlendState.NonPremultiplied, SpriteSortMode.Deferred);
 
 			//size = Screen * PeepholeScale.
 			//pos = (Screen - size) / 2.
 
 			//画面中央から。
-			sb.GraphicsDevice.SamplerStates[0].AddressU = TextureAddressMode.Border;
-			sb.GraphicsDevice.SamplerStates[0].AddressV = TextureAddressMode.Border;
-			sb.GraphicsDevice.SamplerStates[0].BorderColor = Color.Black;
+			sb.GraphicsDevice.SamplerStates[0] = new SamplerState { AddressU = TextureAddressMode.Border, AddressV = TextureAddressMode.Border, BorderColor = Color.Black };
 			// At the end of a close a black dot hides the hole's remaining centre pixels.
 			if (IsClosing && peepholeTweener.IsCompleted)
 			{

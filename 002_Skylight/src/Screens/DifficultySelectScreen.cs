@@ -6,10 +6,10 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Valnebex.Xna.Extensions;
-using Valnebex.Xna.Toolkit.Audio;
 using Valnebex.Xna.Toolkit.Components;
 using Valnebex.Xna.Toolkit.Utilities;
 using Skylight.Audio;
+using SoundEffect = Skylight.Audio.SoundEffect;
 using Skylight.Gameplay;
 using Skylight.UI;
 
@@ -217,9 +217,9 @@ namespace Skylight.Screens
 
 			if (!this.isGoToGameplay)
 			{
-				// While the right button is held the controls take input; once it is released the
-				// popup closes.
-				if (this.Input.RightButton != MouseButtonState.Released)
+				// The controls take input until the right button is released, which closes the
+				// popup.
+				if (this.Input.RightButton != MouseButtonState.NewReleased)
 				{
 					controls.HandleInput(gameTime, this.Input);
 				}
@@ -252,12 +252,12 @@ namespace Skylight.Screens
 			ScreenManager.FadeBackBuffer(Color.Black, alpha * 0.5f);
 
             // Draw SpriteBatch
-			SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+			SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
 			Vector2 origin
 				= new Vector2(
-					(Game.Width - this.texPanel.Width) / 2,
-					(Game.Height - this.texPanel.Height) / 2);
+					(SkylightGame.ScreenWidth - this.texPanel.Width) / 2,
+					(SkylightGame.ScreenHeight - this.texPanel.Height) / 2);
 
 			this.SpriteBatch.Draw(
 				this.texPanel,

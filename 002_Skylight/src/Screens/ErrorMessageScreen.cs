@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Valnebex.Xna.Toolkit.Components;
-using Valnebex.Xna.Toolkit.Graphics;
 using Valnebex.Xna.Toolkit.Tweening;
 
 namespace Skylight.Screens
@@ -60,7 +59,7 @@ namespace Skylight.Screens
 			// A translucent black fill dims whatever screen sits beneath this popup.
 			this.ScreenManager.FillScreen(new Color(0, 0, 0, 64));
 
-			this.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+			this.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 			this.SpriteBatch.Draw(texMessage, new Vector2((vp.Width - texMessage.Width) / 2, (vp.Height - texMessage.Height) / 2), Color.White);
 			this.SpriteBatch.End();
 		}

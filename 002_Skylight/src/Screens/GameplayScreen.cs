@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Valnebex.Xna.Toolkit.Components;
-using Valnebex.Xna.Toolkit.Graphics;
 using Valnebex.Xna.Toolkit.Tweening;
 using Valnebex.Xna.Toolkit.Utilities;
 using Skylight.UI;
@@ -148,7 +147,7 @@ namespace Skylight.Screens
 			drawManager.SpriteBatch.Draw(this.texGameStart, loc, null, new Color(1.0f, 1.0f, 1.0f, alpha), 0.0f, origin, scale, SpriteEffects.None, 0.0f);
 			drawManager.End();
 			
-			drawManager.Begin(SpriteBlendMode.Additive);
+			drawManager.Begin(BlendState.Additive);
 			// An additive pass pulses about five radians per second and enlarges the image by up
 			// to 10%, giving a glow.
 			drawManager.SpriteBatch.Draw(this.texGameStart, loc, null, new Color(1.0f, 1.0f, 1.0f, effectAlpha * 0.5f), 0.0f, origin, scale + effectAlpha * 0.1f, SpriteEffects.None, 0.0f);

@@ -48,7 +48,7 @@ namespace Skylight.Screens
 
         protected override void HandleInput( GameTime gameTime )
         {
-            if ( Input.LeftButton == MouseButtonState.Clicked )
+            if ( Input.LeftButton == MouseButtonState.NewPressed )
             {
                 ExitScreen();
             }
@@ -74,7 +74,7 @@ namespace Skylight.Screens
             float a = TransitionAlpha;
             Color color = new Color( a, a, a );
 
-            SpriteBatch.Begin( SpriteBlendMode.None );
+            SpriteBatch.Begin( SpriteSortMode.Deferred, BlendState.Opaque );
             SpriteBatch.Draw( texLogo, position, color );
             SpriteBatch.End();
         }

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Valnebex.Xna.Toolkit.Components;
-using Valnebex.Xna.Toolkit.Screens;
 using Valnebex.Xna.Toolkit.Utilities;
 using System.Collections.Generic;
 
@@ -58,11 +57,11 @@ namespace Skylight.Screens
 			var drawer = Singleton<DrawManager>.Instance;
 			var sb = drawer.SpriteBatch;
 
-			sb.Begin(SpriteBlendMode.None);
+			sb.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
 			sb.Draw(texPages[pageNo], Vector2.Zero, Color.White);
 			sb.End();
 
-			sb.Begin(SpriteBlendMode.AlphaBlend);
+			sb.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 			sb.Draw(texHelp, new Vector2(590,540), Color.White);
 			sb.End();
 

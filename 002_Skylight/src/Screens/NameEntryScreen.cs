@@ -229,10 +229,10 @@ namespace Skylight.Screens
 
             // 上下のパネルを描きます。
             this.ScreenManager.FillRectangle(
-                new Rectangle(0, 0, Game.Width, 100),
+                new Rectangle(0, 0, SkylightGame.ScreenWidth, 100),
                 new Color(0, 0, 0, 128));
             this.ScreenManager.FillRectangle(
-                new Rectangle(0, 460, Game.Width, 240),
+                new Rectangle(0, 460, SkylightGame.ScreenWidth, 240),
                 new Color(0, 0, 0, 128));
 
             Vector2 origin = new Vector2(250, 130);
@@ -254,7 +254,7 @@ namespace Skylight.Screens
 
             // draw images.
             SpriteBatch batch = this.SpriteBatch;
-            batch.Begin();
+            batch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             batch.Draw(
                 this.texTitle,
                 new Vector2(285, 70 - texTitle.Height),

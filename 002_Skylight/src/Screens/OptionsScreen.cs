@@ -104,7 +104,7 @@ namespace Skylight.Screens
 
 			public override void HandleInput(GameTime gameTime, OptionsScreen that, object argument)
 			{
-				if (that.Input.RightButton == MouseButtonState.Released)
+				if (that.Input.RightButton == MouseButtonState.NewReleased)
 				{
 					that.state.ChangeState(ScreenClose);
 				}

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Valnebex.Xna.Toolkit.Components;
-using Valnebex.Xna.Toolkit.Graphics;
 using Valnebex.Xna.Toolkit.Utilities;
 using Skylight.Gameplay;
 using Skylight.UI;
@@ -62,7 +61,7 @@ namespace Skylight.Screens
 
 			// Escape or a right click resumes play. TogglePause is called here because the pause
 			// state lives in the gameplay manager.
-			if (Input.Pause || Input.RightButton == MouseButtonState.Press)
+			if (Input.Pause || Input.RightButton == MouseButtonState.NewPressed)
 			{
 				this.gameplayManager.TogglePause();
 				this.ExitScreen();
@@ -89,7 +88,7 @@ namespace Skylight.Screens
 			this.ScreenManager.FadeBackBuffer(Color.Black, alpha * 0.5f);
 
 			Color c = new Color(1.0f, 1.0f, 1.0f, alpha);
-			this.SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+			this.SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 			this.SpriteBatch.Draw(this.texWindow, pos, c);
 			this.SpriteBatch.End();
 

@@ -197,7 +197,7 @@ namespace Skylight.Screens
 		protected override void HandleInput(GameTime gameTime)
 		{
 			base.HandleInput(gameTime);
-			if (Input.RightButton == MouseButtonState.Released)
+			if (Input.RightButton == MouseButtonState.NewReleased)
 			{
 				// A small nonzero seed so that multiplying by 1.5 during TransitionOff slides the
 				// content out to the right.

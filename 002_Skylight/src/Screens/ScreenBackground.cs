@@ -32,7 +32,7 @@ namespace Skylight.Screens
 
             // Starts centred; when the texture is larger than the screen both offsets are
             // negative, e.g. a 1000-wide texture on an 800-wide screen starts at X = -100.
-            backgroundPosition = new Vector2((Game.Width - this.backgroundTexture.Width) / 2, (Game.Height - this.backgroundTexture.Height) / 2);
+            backgroundPosition = new Vector2((SkylightGame.ScreenWidth - this.backgroundTexture.Width) / 2, (SkylightGame.ScreenHeight - this.backgroundTexture.Height) / 2);
         }
 
         /// <summary>
@@ -57,17 +57,17 @@ namespace Skylight.Screens
             {
                 backgroundPosition.X = 0;
             }
-            else if (backgroundPosition.X < Game.Width - this.backgroundTexture.Width)
+            else if (backgroundPosition.X < SkylightGame.ScreenWidth - this.backgroundTexture.Width)
             {
-                backgroundPosition.X = Game.Width - this.backgroundTexture.Width;
+                backgroundPosition.X = SkylightGame.ScreenWidth - this.backgroundTexture.Width;
             }
             if (backgroundPosition.Y > 0)
             {
                 backgroundPosition.Y = 0;
             }
-            else if (backgroundPosition.Y < Game.Height - this.backgroundTexture.Height)
+            else if (backgroundPosition.Y < SkylightGame.ScreenHeight - this.backgroundTexture.Height)
             {
-                backgroundPosition.Y = Game.Height - this.backgroundTexture.Height;
+                backgroundPosition.Y = SkylightGame.ScreenHeight - this.backgroundTexture.Height;
             }
         }
 
@@ -93,7 +93,7 @@ namespace Skylight.Screens
             SpriteBatch spriteBatch = draw.SpriteBatch;
 
             // Blending is off because the background is opaque and covers everything behind it.
-            spriteBatch.Begin(SpriteBlendMode.None);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
 
             // 背景テクスチャを描きます。
             spriteBatch.Draw(backgroundTexture, backgroundPosition, Color.White);

@@ -5,7 +5,6 @@ using Valnebex.Xna.Toolkit.Components;
 using Valnebex.Xna.Toolkit.SpriteTool;
 using Valnebex.Xna.Toolkit.Tweening;
 using Valnebex.Xna.Toolkit.Utilities;
-using Valnebex.Xna.Toolkit.Utilities.ActionTimer;
 using Skylight.Audio;
 using Skylight.Gameplay;
 using Skylight.Runtime;
@@ -70,7 +69,7 @@ namespace Skylight.Screens
 
             public Egg(Vector2 position)
             {
-                var ac = ActorClass.Item;
+                var ac = ActorClass.Egg;
                 this.position = position;
                 animator = new SpriteAnimator(Singleton<ActorSpriteDatabase>.Instance[ac]);
                 animator.SetSequence("Anim");
@@ -234,7 +233,7 @@ namespace Skylight.Screens
         {
             base.HandleInput(gameTime);
 
-            if (Input.LeftButton == MouseButtonState.Pressed)
+            if (Input.LeftButton == MouseButtonState.NewPressed)
             {
                 // The first click skips the reveal. A later click leaves, but only after the
                 // congratulations banner has shrunk below 1.5.
@@ -303,7 +302,7 @@ namespace Skylight.Screens
             {
                 var sb = SpriteBatch;
 
-                sb.Begin(SpriteBlendMode.AlphaBlend);
+                sb.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                 Singleton<DrawManager>.Instance.SetAllTextureFilter(0, TextureFilter.Point);
                 Vector2 pos = new Vector2(400, 300);
                 var texOrigin = texCongratulations.GetCenter();
@@ -314,7 +313,7 @@ namespace Skylight.Screens
                 // The glow pulses between 0 and 1 at 5 rad/s. An additive copy, up to 10% larger,
                 // brightens the banner.
                 float lum = (float)Math.Sin(gameTime.TotalGameTime.TotalSeconds * 5) * 0.5f + 0.5f;
-                sb.Begin(SpriteBlendMode.Additive);
+                sb.Begin(SpriteSortMode.Deferred, BlendState.Additive);
                 sb.Draw(texCongratulations, pos, null,
                     new Color(1, 1, 1, (float)lum * 0.5f), congratulationRotation,
                     texOrigin, congratulationScale + lum * 0.1f, SpriteEffects.None, 0);
@@ -330,7 +329,7 @@ namespace Skylight.Screens
                 SpriteBatch sb = SpriteBatch;
 
 
-                sb.Begin(SpriteBlendMode.AlphaBlend);
+                sb.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                 Singleton<DrawManager>.Instance.SetAllTextureFilter(0, TextureFilter.Point);
 
                 sb.Draw(texResult,
@@ -401,12 +400,10 @@ namespace Skylight.Screens
 
             var sb = SpriteBatch;
 
-            sb.Begin(SpriteBlendMode.AlphaBlend);
+            sb.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             // The border addressing fills everything outside the star texture with black. This is
             // what makes a larger source rectangle produce a smaller visible hole.
-            sb.GraphicsDevice.SamplerStates[0].AddressU = TextureAddressMode.Border;
-            sb.GraphicsDevice.SamplerStates[0].AddressV = TextureAddressMode.Border;
-            sb.GraphicsDevice.SamplerStates[0].BorderColor = Color.Black;
+            sb.GraphicsDevice.SamplerStates[0] = new SamplerState { AddressU = TextureAddressMode.Border, AddressV = TextureAddressMode.Border, BorderColor = Color.Black };
 
             int w = 800;
             int h = 600;

@@ -64,7 +64,7 @@ namespace Skylight.Screens
             // The alpha follows the 0.5-second transitions, so both images fade in and out
             // together.
             Color renderColor = new Color(255, 255, 255, TransitionAlpha);
-            sb.Begin(SpriteBlendMode.AlphaBlend);
+            sb.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             sb.Draw(texBackground, Vector2.Zero, renderColor);
             sb.Draw(texStory,
                 new Vector2(storyScrollPosition.X, GraphicsDevice.Viewport.Height - storyScrollPosition.Y),

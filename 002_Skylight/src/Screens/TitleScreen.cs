@@ -49,7 +49,7 @@ namespace Skylight.Screens
 			public override void HandleInput(GameTime gameTime, TitleScreen that, object argument)
 			{
 				// Change state
-				if (that.Input.LeftButton == MouseButtonState.Pushed)
+				if (that.Input.LeftButton == MouseButtonState.NewPressed)
 				{
 					that.state.ChangeState("Main");
 				}
@@ -117,7 +117,7 @@ namespace Skylight.Screens
 
 			public override void HandleInput(GameTime gameTime, TitleScreen that, object argument)
 			{
-				if (that.Input.RightButton == MouseButtonState.Pushed)
+				if (that.Input.RightButton == MouseButtonState.NewPressed)
 				{
 					// 右クリックでタイトルに戻る
 					that.state.ChangeState("MenuBack");
@@ -481,7 +481,7 @@ namespace Skylight.Screens
 		{
 			// Draw title
 			var spriteBatch = SpriteBatch;
-			spriteBatch.Begin(SpriteBlendMode.None);
+			spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
 			spriteBatch.Draw(
 				texTitle,
 				Vector2.Zero,
@@ -516,7 +516,7 @@ namespace Skylight.Screens
 
 		private void DrawClickToStart(Vector2 position, Color color)
 		{
-			SpriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+			SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 			SpriteBatch.Draw(
 				texClickToStart,
 				position,

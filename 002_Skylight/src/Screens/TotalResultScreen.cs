@@ -94,7 +94,7 @@ namespace Skylight.Screens
 			base.HandleInput(gameTime);
 
 			// ランキング判定へ
-			if (Input.LeftButton == MouseButtonState.Pushed)
+			if (Input.LeftButton == MouseButtonState.NewPressed)
 			{
 				ExitScreen();
 			}

@@ -147,9 +147,9 @@ namespace Skylight.UI
                     // once.
                     that.OnOver( EventArgs.Empty );
 
-                    bool click1 = input.LeftButton == MouseButtonState.Clicked;
-                    bool click2 = input.RightButton == MouseButtonState.Clicked;
-                    bool click3 = input.MiddleButton == MouseButtonState.Clicked;
+                    bool click1 = input.LeftButton == MouseButtonState.NewPressed;
+                    bool click2 = input.RightButton == MouseButtonState.NewPressed;
+                    bool click3 = input.MiddleButton == MouseButtonState.NewPressed;
 
                     if ( click1 || click2 || click3 )
                     {

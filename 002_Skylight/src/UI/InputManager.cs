@@ -57,9 +57,9 @@ namespace Skylight.UI
 		{
 			get
 			{
-				// The mouse uses the edge state Press while the keys use IsNewPressed, so all
+				// The mouse uses the edge state NewPressed while the keys use IsNewPressed, so all
 				// three fire once per push.
-				return this.Mouse.LeftButton == MouseButtonState.Press ||
+				return this.Mouse.LeftButton == MouseButtonState.NewPressed ||
 					Keyboard.IsNewPressed(Keys.Space) || Keyboard.IsNewPressed(Keys.Enter);
 			}
 		}
@@ -87,7 +87,7 @@ namespace Skylight.UI
 		/// <summary>
 		/// プレイヤーがダッシュボタンを押したかどうかを取得します。
 		/// </summary>
-		public bool TriggerDash { get { return this.Keyboard.IsNewPressed(Keys.Space) || this.Mouse.MiddleButton == MouseButtonState.Press; } }
+		public bool TriggerDash { get { return this.Keyboard.IsNewPressed(Keys.Space) || this.Mouse.MiddleButton == MouseButtonState.NewPressed; } }
 
 		/// <summary>
 		/// <see cref="Skylight.UI.InputManager" /> クラスの新しいインスタンスを初期化します。

@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Valnebex.Xna.Extensions;
 using Valnebex.Xna.Toolkit.Components;
@@ -80,7 +79,7 @@ namespace Skylight.UI
             float elapsedTime = ( float )gameTime.ElapsedGameTime.TotalSeconds;
             // Clicked counts as pressed too, so a click that both starts and ends within one
             // update still shrinks the star.
-            bool isPressed = inputManager.LeftButton == MouseButtonState.Pressed || inputManager.LeftButton == MouseButtonState.Clicked;
+            bool isPressed = inputManager.LeftButton == MouseButtonState.Pressed || inputManager.LeftButton == MouseButtonState.NewPressed;
 
             if ( !Game.IsActive )
             {
@@ -141,7 +140,7 @@ namespace Skylight.UI
         {
             base.Draw( gameTime );
 
-            spriteBatch.Begin( SpriteBlendMode.AlphaBlend );
+            spriteBatch.Begin( SpriteSortMode.Deferred, BlendState.NonPremultiplied );
             // Both sprites use the origin of the pointer texture, so the star turns about the
             // pointer's centre only when both textures are the same size.
             spriteBatch.Draw( texPointerStar, pointerPosition, null, new Color( 255, 255, 255, 220 ), starRotation, pointerOrigin, starScale, SpriteEffects.None, 0.0f );

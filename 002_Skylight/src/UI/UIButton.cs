@@ -155,7 +155,7 @@ namespace Skylight.UI
             Vector2 position = new Vector2( Location.X + origin.X, Location.Y + origin.Y );
             float scale = currentScaleTweener.GetPositionByIndex( 0 );
 
-            spriteBatch.Begin( SpriteBlendMode.AlphaBlend );
+            spriteBatch.Begin( SpriteSortMode.Deferred, BlendState.NonPremultiplied );
             spriteBatch.Draw( texButton, position, null, color, 0.0f, origin, scale, SpriteEffects.None, 0.0f );
             spriteBatch.End();
 
@@ -163,7 +163,7 @@ namespace Skylight.UI
             {
                 // The flash is drawn additively on top of the button, brightening it, and only
                 // while its fade is running.
-                spriteBatch.Begin( SpriteBlendMode.Additive );
+                spriteBatch.Begin( SpriteSortMode.Deferred, BlendState.Additive );
                 spriteBatch.Draw( texFlash, position, null, new Color( new Vector4( 1.0f, 1.0f, 1.0f, flashTweener.GetPositionByIndex( 0 ) ) ), 0.0f, origin, scale, SpriteEffects.None, 0.0f );
                 spriteBatch.End();
             }
@@ -188,7 +188,7 @@ namespace Skylight.UI
         /// </summary>
         private static Texture2D CreateFlashTexture( Texture2D baseTexture, Color flashColor )
         {
-            Texture2D copy = new Texture2D( baseTexture.GraphicsDevice, baseTexture.Width, baseTexture.Height, 1, TextureUsage.None, SurfaceFormat.Color );
+            Texture2D copy = new Texture2D( baseTexture.GraphicsDevice, baseTexture.Width, baseTexture.Height, false, SurfaceFormat.Color );
             Color[] data = new Color[ copy.Width * copy.Height ];
 
             baseTexture.GetData( data );

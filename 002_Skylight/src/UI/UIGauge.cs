@@ -178,7 +178,7 @@ namespace Skylight.UI
             // stretched.
             Vector2 pos = Location.ToVector2();
 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             // Draw the shadow first. Perfectly placed atm. We don't want the source rect, just
             // to draw the whole texture.
             spriteBatch.Draw(texGauge, pos, new Color(0, 0, 0, 128));
@@ -191,7 +191,7 @@ namespace Skylight.UI
             {
                 // Now we draw the flashing texture, making sure to only flash in the part of the
                 // texture that we are showing is valid for the current power.
-                spriteBatch.Begin(SpriteBlendMode.Additive);
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
                 spriteBatch.Draw(texFlash, pos, source, new Color(new Vector4(1.0f, 1.0f, 1.0f, flashTweener.GetPositionByIndex(0))));
                 spriteBatch.End();
             }
@@ -214,7 +214,7 @@ namespace Skylight.UI
             int height = texBase.Height;
 
             // Create a new texture with the supplied base.
-            Texture2D texFlash = new Texture2D(texBase.GraphicsDevice, width, height, 1, TextureUsage.None, SurfaceFormat.Color);
+            Texture2D texFlash = new Texture2D(texBase.GraphicsDevice, width, height, false, SurfaceFormat.Color);
 
             // Copy the base texture over.
             Color[] baseColors = new Color[width * height];

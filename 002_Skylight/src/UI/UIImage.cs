@@ -54,7 +54,7 @@ namespace Skylight.UI
         {
             base.Draw(gameTime);
 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             spriteBatch.Draw(texture, Bounds, color);
             spriteBatch.End();
         }

@@ -108,7 +108,7 @@ namespace Skylight.Gameplay.Actors
                 var drawManager = Singleton<DrawManager>.Instance;
                 // Each list runs its own batch with point filtering to keep scaled pixel art
                 // sharp.
-                drawManager.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred);
+                drawManager.Begin(BlendState.NonPremultiplied, SpriteSortMode.Deferred);
                 drawManager.SetAllTextureFilter(0, TextureFilter.Point);
                 foreach (T actor in this)
                 {

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Valnebex.Xna.Toolkit.Archive;
-using Valnebex.Xna.Toolkit.Graphics;
 
 namespace Skylight.Gameplay.Backgrounds
 {

@@ -64,7 +64,7 @@ namespace Skylight.Gameplay.Backgrounds
             SpriteBatch sb = DrawManager.Instance.SpriteBatch;
 
             // The base layer is drawn opaque with a gray tint, which darkens it.
-            sb.Begin(SpriteBlendMode.None);
+            sb.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
             sb.Draw(textures[0], new Vector2(0, 0), Color.Gray);
             sb.End();
 
@@ -72,21 +72,14 @@ namespace Skylight.Gameplay.Backgrounds
 
             // Immediate sort mode is needed so the effect pass set up below applies to this sprite
             // draw.
-            sb.Begin(SpriteBlendMode.Additive, SpriteSortMode.Immediate, SaveStateMode.None);
-
-            effect.Begin();
-            effect.CurrentTechnique.Passes[0].Begin();
-            effect.Parameters["TextureOffset"].SetValue(new Vector2(0, position));
             // Wrap addressing lets the shifted texture coordinates repeat instead of clamping at
             // the edge.
-            effect.GraphicsDevice.SamplerStates[0].AddressU = TextureAddressMode.Wrap;
-            effect.GraphicsDevice.SamplerStates[0].AddressV = TextureAddressMode.Wrap;
+            sb.Begin(SpriteSortMode.Immediate, BlendState.Additive, SamplerState.LinearWrap, null, null, effect);
+
+            effect.Parameters["TextureOffset"].SetValue(new Vector2(0, position));
 
             // The scrolled overlay is added at 30% alpha on top of the base and sparkles.
             sb.Draw(textures[1], new Vector2(0, 0), new Color(1, 1, 1, 0.3f));
-
-            effect.CurrentTechnique.Passes[0].End();
-            effect.End();
 
             sb.End();
         }

@@ -116,7 +116,6 @@ namespace Skylight.Gameplay.Backgrounds
         private List<Dust> dusts = new List<Dust>();
 
         private BasicEffect effect;
-        private VertexDeclaration vdecl;
         private VertexPositionColorTexture[] vtx;
 
         private SparkleManager sparkles;
@@ -148,8 +147,7 @@ namespace Skylight.Gameplay.Backgrounds
             texCloud = Content.Load<Texture2D>("Stage2/Cloud");
             GraphicsDevice device = texDust.GraphicsDevice;
 
-            effect = new BasicEffect(device, null);
-            vdecl = new VertexDeclaration(device, VertexPositionColorTexture.VertexElements);
+            effect = new BasicEffect(device);
             // This quad is tilted back by the world rotation to form a receding cloud plane. Its
             // top edge is fully transparent and its near edge is 0.8 alpha, so the far edge fades
             // out.
@@ -158,8 +156,8 @@ namespace Skylight.Gameplay.Backgrounds
                 new VertexPositionColorTexture(new Vector3(-3, -0.2f, 0), new Color(1, 1, 1, 0f), new Vector2(0, 0)),
                 new VertexPositionColorTexture(new Vector3(3, -0.2f, 0), new Color(1, 1, 1, 0f), new Vector2(1, 0)), 
                 
-                new VertexPositionColorTexture(new Vector3(3, -3, 0), new Color(1, 1, 1, 0.8f), new Vector2(1, 1)),
-                new VertexPositionColorTexture(new Vector3(-3, -3, 0), new Color(1, 1, 1, 0.8f), new Vector2(0, 1))
+                new VertexPositionColorTexture(new Vector3(-3, -3, 0), new Color(1, 1, 1, 0.8f), new Vector2(0, 1)),
+                new VertexPositionColorTexture(new Vector3(3, -3, 0), new Color(1, 1, 1, 0.8f), new Vector2(1, 1))
             };
             effect.TextureEnabled = true;
             effect.Texture = texCloud;
@@ -204,35 +202,29 @@ namespace Skylight.Gameplay.Backgrounds
             SpriteBatch sb = dm.SpriteBatch;
 
             // Opaque base layer, followed by the pulsing overlay with alpha blending.
-            sb.Begin(SpriteBlendMode.None);
+            sb.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
             sb.Draw(texBackgrounds[0], Vector2.Zero, Color.White);
             sb.End();
 
-            sb.Begin();
+            sb.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             sb.Draw(texBackgrounds[1], Vector2.Zero, new Color(1, 1, 1, bgAlpha));
             sb.End();
 
             sparkles.Draw();
 
             // Draw the cloud layer.
-            dm.GraphicsDevice.VertexDeclaration = vdecl;
-            effect.Begin();
-            effect.CurrentTechnique.Passes[0].Begin();
-            effect.GraphicsDevice.SamplerStates[0].AddressU = TextureAddressMode.Wrap;
-            effect.GraphicsDevice.SamplerStates[0].AddressV = TextureAddressMode.Wrap;
+            effect.CurrentTechnique.Passes[0].Apply();
+            effect.GraphicsDevice.SamplerStates[0] = SamplerState.LinearWrap;
             // The first two vertices (the far edge) sit at V = 0 and the near edge at V = 1, both
             // shifted by the scroll phase. Wrap addressing handles values below 0.
             for (int i = 0; i < vtx.Length; i++)
                 vtx[i].TextureCoordinate.Y = (i < 2 ? 0 : 1) - cloudPosition;
 
-            // Two triangles in a fan cover the four vertices of the quad.
-            dm.GraphicsDevice.DrawUserPrimitives(PrimitiveType.TriangleFan, vtx, 0, 2);
-
-            effect.CurrentTechnique.Passes[0].End();
-            effect.End();
+            // Two triangles in a strip cover the four vertices of the quad.
+            dm.GraphicsDevice.DrawUserPrimitives(PrimitiveType.TriangleStrip, vtx, 0, 2);
 
             // Now the particles.
-            sb.Begin(SpriteBlendMode.Additive);
+            sb.Begin(SpriteSortMode.Deferred, BlendState.Additive);
             foreach (Dust dust in dusts)
                 dust.Draw(sb);
             sb.End();

@@ -73,11 +73,11 @@ namespace Skylight.Gameplay.Backgrounds
             DrawManager dm = DrawManager.Instance;
             SpriteBatch sb = dm.SpriteBatch;
 
-            sb.Begin(SpriteBlendMode.None);
+            sb.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
             sb.Draw(texBackgrounds[0], Vector2.Zero, Color.White);
             sb.End();
 
-            sb.Begin(SpriteBlendMode.AlphaBlend);
+            sb.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             sb.Draw(texBackgrounds[1], Vector2.Zero, new Color(1, 1, 1, bgAlpha));
             sb.End();
 
@@ -85,7 +85,7 @@ namespace Skylight.Gameplay.Backgrounds
 
             Viewport viewport = dm.GraphicsDevice.Viewport;
 
-            sb.Begin();
+            sb.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             // The planet is centred on the bottom-right corner of the viewport, so only part of it
             // is visible.
             Vector2 pos = new Vector2(viewport.Width, viewport.Height);
@@ -101,7 +101,7 @@ namespace Skylight.Gameplay.Backgrounds
 
             sb.End();
 
-            sb.Begin(SpriteBlendMode.Additive);
+            sb.Begin(SpriteSortMode.Deferred, BlendState.Additive);
             // The glow is added unrotated at twice its size after the planet and moon, so it
             // brightens both.
             sb.Draw(texEarthBloom, pos, null, new Color(0f, 0.8f, 1f), 0, earthBloomOrigin, 2, SpriteEffects.None, 0);

@@ -85,7 +85,7 @@ namespace Skylight.Gameplay.Backgrounds
         {
             var drawManager = DrawManager.Instance;
             var sb = drawManager.SpriteBatch;
-            sb.Begin( SpriteBlendMode.None );
+            sb.Begin( SpriteSortMode.Deferred, BlendState.Opaque );
             {
                 // The base image dims from full brightness down to 0.7 as bgAlpha rises to 0.6.
                 float alpha = (1.0f - (bgAlpha * 0.5f));
@@ -93,20 +93,15 @@ namespace Skylight.Gameplay.Backgrounds
             }
             sb.End();
 
-            sb.Begin( SpriteBlendMode.Additive );
+            sb.Begin( SpriteSortMode.Deferred, BlendState.Additive );
             effect.Parameters["RasterScale"].SetValue( rasterScale );
             effect.Parameters["RasterOffsetY"].SetValue( rasterOffsetY );
-            // Shader parameters must be set before effect.Begin, because that is when they are
-            // applied to the pass.
+            // The effect is not passed to this Deferred batch: XNA 3.1 SpriteBatch replaced it at End.
             effect.Parameters["RadianScale"].SetValue( (float)Math.Cos( spiralRotation * 5.0f ) * 2.5f );
-            effect.Begin();
-            effect.CurrentTechnique.Passes[0].Begin();
 
             Color color = changedColor ? hsv.HsvToColor( bgAlpha ) : new Color( 0.8f, 0.8f, 0.8f, bgAlpha );
             // Drawn at the centre of the 800x600 screen and rotated about the texture centre.
             sb.Draw( texBackgrounds[1], new Vector2( 400.0f, 300.0f ), null, color, rotation, origin, scale, SpriteEffects.None, 0 );
-            effect.CurrentTechnique.Passes[0].End();
-            effect.End();
             sb.End();
 
             sparkles.Draw();

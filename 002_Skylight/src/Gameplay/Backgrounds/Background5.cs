@@ -166,13 +166,13 @@ namespace Skylight.Gameplay.Backgrounds
         {
             var drawManager = DrawManager.Instance;
             var sb = drawManager.SpriteBatch;
-            sb.Begin( SpriteBlendMode.None );
+            sb.Begin( SpriteSortMode.Deferred, BlendState.Opaque );
             {
                 sb.Draw( texBackgrounds[0], Vector2.Zero, Color.White );
             }
             sb.End();
 
-            sb.Begin( SpriteBlendMode.AlphaBlend );
+            sb.Begin( SpriteSortMode.Deferred, BlendState.NonPremultiplied );
             sb.Draw( texBackgrounds[1], Vector2.Zero, new Color( 1, 1, 1, bgAlpha ) );
 
             sb.Draw( texBlackhole, new Vector2( 400.0f, 300.0f ), null, new Color( 1.0f, 1.0f, 1.0f, blackholeAlpha ), rotation, blackholeOrigin, 1.0f, SpriteEffects.None, 0.0f );

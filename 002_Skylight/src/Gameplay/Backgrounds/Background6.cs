@@ -120,13 +120,13 @@ namespace Skylight.Gameplay.Backgrounds
         {
             var drawManager = DrawManager.Instance;
             var sb = drawManager.SpriteBatch;
-            sb.Begin( SpriteBlendMode.None );
+            sb.Begin( SpriteSortMode.Deferred, BlendState.Opaque );
             {
                 sb.Draw( texBackgrounds[0], Vector2.Zero, Color.White );
             }
             sb.End();
 
-            sb.Begin( SpriteBlendMode.AlphaBlend );
+            sb.Begin( SpriteSortMode.Deferred, BlendState.NonPremultiplied );
             {
                 float t = gameTime.GetTotalGameSeconds() * 0.2f;
                 float alpha = bgAlphaCurve.Evaluate( t );
@@ -139,7 +139,7 @@ namespace Skylight.Gameplay.Backgrounds
             }
             sb.End();
 
-            sb.Begin( SpriteBlendMode.AlphaBlend );
+            sb.Begin( SpriteSortMode.Deferred, BlendState.NonPremultiplied );
             {
                 float scaleBase = mobiusRotationCurve.Evaluate( gameTime.GetTotalGameSeconds() * 0.05f );
                 // The angle grows by the curve value times 0.05 per drawn frame, so the spin speed
@@ -150,7 +150,7 @@ namespace Skylight.Gameplay.Backgrounds
             }
             sb.End();
 
-            sb.Begin( SpriteBlendMode.AlphaBlend );
+            sb.Begin( SpriteSortMode.Deferred, BlendState.NonPremultiplied );
             {
                 var vp = sb.GraphicsDevice.Viewport;
                 int width = texBGPattern.Width;
@@ -179,7 +179,7 @@ namespace Skylight.Gameplay.Backgrounds
             }
             sb.End();
 
-            sb.Begin( SpriteBlendMode.Additive );
+            sb.Begin( SpriteSortMode.Deferred, BlendState.Additive );
             {
                 mojis.ForEach( x =>
                {

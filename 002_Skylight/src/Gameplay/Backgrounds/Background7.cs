@@ -130,15 +130,15 @@ namespace Skylight.Gameplay.Backgrounds
             float alpha = Easing.Sine.EaseInOut( gameTime.GetTotalGameSeconds(), 0.0f, 1.0f, 5.0f );
             var vp = sb.GraphicsDevice.Viewport;
 
-            sb.Begin( SpriteBlendMode.None );
+            sb.Begin( SpriteSortMode.Deferred, BlendState.Opaque );
             sb.Draw( texBackgrounds[0], Vector2.Zero, new Color( alpha, alpha, alpha, 1.0f ) );
             sb.End();
 
-            sb.Begin( SpriteBlendMode.AlphaBlend );
+            sb.Begin( SpriteSortMode.Deferred, BlendState.NonPremultiplied );
             sb.Draw( texBackgrounds[1], Vector2.Zero, new Color( 1, 1, 1, 1 - alpha ) );
             sb.End();
 
-            sb.Begin( SpriteBlendMode.Additive );
+            sb.Begin( SpriteSortMode.Deferred, BlendState.Additive );
             {
                 rainbows.ForEach( x =>
                 {
@@ -147,25 +147,25 @@ namespace Skylight.Gameplay.Backgrounds
             }
             sb.End();
 
-            sb.Begin( SpriteBlendMode.AlphaBlend );
+            sb.Begin( SpriteSortMode.Deferred, BlendState.NonPremultiplied );
             var sunPos = new Vector2( vp.Width / 2, 100.0f );
             sb.Draw( texSun, sunPos, null, Color.White, 0.0f, sunOrigin, 1.0f, SpriteEffects.None, 0.0f );
             sb.End();
 
-            sb.Begin( SpriteBlendMode.Additive );
+            sb.Begin( SpriteSortMode.Deferred, BlendState.Additive );
             // The glow alpha eases from 0.1 to 0.8 over the first 4 s of game time.
             float sunAlpha = Easing.Sine.EaseInOut( gameTime.GetTotalGameSeconds(), 0.1f, 0.7f, 4.0f );
             sb.Draw( texSun3, sunPos, null, Color.Red, sunRotation, sunOrigin, 1.1f, SpriteEffects.None, 0.0f );
             sb.Draw( texSun2, sunPos, null, new Color( 1.0f, 1.0f, 1.0f, sunAlpha ), sunRotation, sunOrigin, 1.0f, SpriteEffects.None, 0.0f );
             sb.End();
 
-            sb.Begin( SpriteBlendMode.AlphaBlend );
+            sb.Begin( SpriteSortMode.Deferred, BlendState.NonPremultiplied );
             // The earth's centre sits above the screen top, so only its lower part shows.
             var earthPos = new Vector2( vp.Width / 2, -texEarth.Height * 0.3f );
             sb.Draw( texEarth, earthPos, null, new Color( 0.5f, 0.6f, 0.6f, 1.0f ), earthRotation, earthOrigin, 1.0f, SpriteEffects.None, 0.0f );
             sb.End();
 
-            sb.Begin( SpriteBlendMode.Additive );
+            sb.Begin( SpriteSortMode.Deferred, BlendState.Additive );
             sb.Draw( texEarthBloom, earthPos, null, new Color( 0.0f, 0.8f, 1.0f, 1.0f ), 0.0f, earthBloomOrigin, 2.0f, SpriteEffects.None, 0.0f );
             // The fog covers the lower two thirds of the screen. Integer division makes vp.Height
             // / 3 * 2 round down.

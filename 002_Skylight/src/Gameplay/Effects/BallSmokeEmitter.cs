@@ -85,9 +85,9 @@ namespace Skylight.Gameplay.Effects
             base.Draw(gameTime);
             // The renderer is shared, so blend mode is switched to additive for the fire and set
             // back to alpha blend for the next smoke draw.
-            renderer.BlendMode = SpriteBlendMode.Additive;
+            renderer.BlendMode = BlendState.Additive;
             renderer.Draw(gameTime, fireEmitter);
-            renderer.BlendMode = SpriteBlendMode.AlphaBlend;
+            renderer.BlendMode = BlendState.NonPremultiplied;
         }
     }
 }

@@ -39,7 +39,7 @@ namespace Skylight.Gameplay.Effects
             GraphicsDevice device = (cm.ServiceProvider.GetService(typeof(IGraphicsDeviceService)) as IGraphicsDeviceService).GraphicsDevice;
 
             renderer = new BasicParticleRenderer(device);
-            renderer.BlendMode = SpriteBlendMode.Additive;
+            renderer.BlendMode = BlendState.Additive;
 
             emitter.SetParticleTexture(cm.Load<Texture2D>("Particles/Particles"), new Rectangle(0, 0, 32, 32));
             emitter.Modifiers.Add(new RandomColorModifier(0.8f));
@@ -199,7 +199,7 @@ namespace Skylight.Gameplay.Effects
 
                 // Pieces use alpha blending in their own batch, while the sparks above use the
                 // renderer's additive mode.
-                spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+                spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
                 active.ForEach(index =>
                 {
                     pool.DoAction(index, (ref Piece p) =>

@@ -68,12 +68,12 @@ namespace Skylight.Gameplay.Effects
             // opacity fades with it.
             Color c = ColorHelper.HsvToColor(new Vector3(alpha*2f, 1, 1), alpha);
 
-            spriteBatch.Begin(SpriteBlendMode.Additive, SpriteSortMode.Deferred, SaveStateMode.None);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive);
             // Point filtering keeps the enlarged block pixels sharp instead of blurred.
             spriteBatch.GraphicsDevice.SetAllTextureFilter(0, TextureFilter.Point);
             blockSprite.Draw(spriteBatch, block, position + offset, scale, c);
             // The flash alpha is half the tween alpha, starting at about 127 and ending at 0.
-            blockSprite.DrawFlash(spriteBatch, block.Shape, block.Rotation, position + offset, 2f, new Color(255, 255, 128, (byte)(255f*alpha*0.5f)     ));
+            blockSprite.DrawFlash(spriteBatch, block.Shape, block.Rotation, position + offset, 2f, new Color(255, 255, 128, (int)(255f*alpha*0.5f)     ));
             spriteBatch.End();
         }
     }

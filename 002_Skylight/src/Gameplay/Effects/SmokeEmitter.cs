@@ -48,7 +48,7 @@ namespace Skylight.Gameplay.Effects
             ep.AlphaVariation = 0f;
 
             renderer = new Renderer(device);
-            renderer.BlendMode = SpriteBlendMode.AlphaBlend;
+            renderer.BlendMode = BlendState.NonPremultiplied;
         }
 
         /// <summary>
