@@ -1,6 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
+using Valnebex.Xna.Extensions;
 using Valnebex.Xna.Toolkit.Utilities;
 
 namespace Skylight
@@ -69,8 +70,7 @@ namespace Skylight
         /// </summary>
         public void SetAllTextureFilter(int index, TextureFilter filter)
         {
-            SamplerState sampler = GraphicsDevice.SamplerStates[index];
-            GraphicsDevice.SamplerStates[index] = new SamplerState { Filter = filter, AddressU = sampler.AddressU, AddressV = sampler.AddressV, AddressW = sampler.AddressW };
+            GraphicsDevice.SetAllTextureFilter(index, filter);
         }
 
         #endregion
