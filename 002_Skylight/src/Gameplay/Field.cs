@@ -278,10 +278,10 @@ namespace Skylight.Gameplay
         public Point ScreenToFieldMap(int x, int y)
         {
             Point pt;
-            // Integer division floors only for non-negative input. A screen x of 70 maps to column
-            // View.Left + 2. The scroll fraction is not taken into account.
-            pt.X = x / 32 + View.Left;
-            pt.Y = y / 32 + View.Top;
+            // Floored, so points left of or above the view map outside it. A screen x of 70 maps to
+            // column View.Left + 2. Rows are shifted down by the scroll fraction, as in FieldMapToScreen.
+            pt.X = (int)Math.Floor(x / 32f) + View.Left;
+            pt.Y = (int)Math.Floor(y / 32f - ScrollPosition) + View.Top;
             return pt;
         }
 

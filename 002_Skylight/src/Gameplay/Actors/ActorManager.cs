@@ -216,8 +216,7 @@ namespace Skylight.Gameplay.Actors
             items.Draw(gameTime);
 
             var drawManager = Singleton<DrawManager>.Instance;
-            // The player is drawn last, on top, and outside the lists' batches, so the caller must
-            // have a SpriteBatch begun.
+            // The player is drawn last, on top, outside the lists' batches, in a batch of his own.
             Torino.Draw(gameTime, drawManager);
         }
     }
