@@ -1,19 +1,34 @@
 using System;
+using System.Linq;
+using Microsoft.Xna.Framework.Input;
+using Valnebex.Xna.Toolkit.Components;
 using Xunit;
 
 namespace Skylight.Tests
 {
 	/// <summary>
 	/// Runs the real SkylightGame, as Main starts it, in a window (Xvfb in CI), for the tests that need
-	/// a graphics device, the content archive or the screen stack. One game per test run.
+	/// a graphics device, the content archive or the screen stack. One game per test run. Input goes
+	/// through the game's own mouse and keyboard components, fed with the states a test sets instead
+	/// of the devices.
 	/// </summary>
 	public sealed class GameFixture : IDisposable
 	{
 		internal SkylightGame Game { get; }
 
+		/// <summary>The mouse and keyboard the next frames see.</summary>
+		public MouseState MouseState;
+		public KeyboardState KeyboardState;
+
+		private readonly MouseComponent mouse;
+		private readonly KeyboardComponent keyboard;
+
 		public GameFixture()
 		{
 			Game = (SkylightGame)Activator.CreateInstance(typeof(SkylightGame), true);
+			mouse = Game.Components.OfType<MouseComponent>().Single();
+			keyboard = Game.Components.OfType<KeyboardComponent>().Single();
+			mouse.Enabled = keyboard.Enabled = false;
 			Game.RunOneFrame();
 		}
 
@@ -21,7 +36,51 @@ namespace Skylight.Tests
 		public void Step(int frames = 1)
 		{
 			for (int i = 0; i < frames; i++)
+			{
+				mouse.Poll(MouseState);
+				keyboard.Poll(KeyboardState);
 				Game.RunOneFrame();
+			}
+		}
+
+		/// <summary>Steps until the condition holds; false if it did not within the frames given.</summary>
+		public bool StepUntil(Func<bool> condition, int maxFrames = 600)
+		{
+			for (int i = 0; i < maxFrames && !condition(); i++)
+				Step();
+			return condition();
+		}
+
+		/// <summary>Moves the pointer to (x, y), then presses and releases a button over two frames.</summary>
+		public void Click(int x, int y, bool right = false)
+		{
+			Point(x, y);
+			var down = right ? ButtonState.Released : ButtonState.Pressed;
+			MouseState = new MouseState(x, y, 0, down, ButtonState.Released, right ? ButtonState.Pressed : ButtonState.Released, ButtonState.Released, ButtonState.Released);
+			Step();
+			Point(x, y);
+		}
+
+		/// <summary>Moves the pointer to (x, y) with no button held, for one frame.</summary>
+		public void Point(int x, int y)
+		{
+			MouseState = new MouseState(x, y, 0, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+			Step();
+		}
+
+		/// <summary>Presses and releases a key over two frames.</summary>
+		public void Press(Keys key)
+		{
+			KeyboardState = new KeyboardState(key);
+			Step();
+			KeyboardState = new KeyboardState();
+			Step();
+		}
+
+		/// <summary>The screens from bottom to top.</summary>
+		public GameScreen[] Screens
+		{
+			get { return Game.ScreenManager.GetScreens(); }
 		}
 
 		public void Dispose()
