@@ -26,21 +26,39 @@ namespace Skylight.Tests
 		public GameFixture()
 		{
 			Game = (SkylightGame)Activator.CreateInstance(typeof(SkylightGame), true);
+			Game.RunOneFrame(); // Initialize adds the components
 			mouse = Game.Components.OfType<MouseComponent>().Single();
 			keyboard = Game.Components.OfType<KeyboardComponent>().Single();
 			mouse.Enabled = keyboard.Enabled = false;
-			Game.RunOneFrame();
+			Game.Components.Add(new InputFeed(this));
+		}
+
+		/// <summary>
+		/// Polls the set states before every update, as the components poll the devices: a slow frame runs
+		/// several updates, and a press must be new in the first of them only.
+		/// </summary>
+		private sealed class InputFeed : Microsoft.Xna.Framework.GameComponent
+		{
+			private readonly GameFixture fixture;
+
+			public InputFeed(GameFixture fixture) : base(fixture.Game)
+			{
+				this.fixture = fixture;
+				UpdateOrder = int.MinValue;
+			}
+
+			public override void Update(Microsoft.Xna.Framework.GameTime gameTime)
+			{
+				fixture.mouse.Poll(fixture.MouseState);
+				fixture.keyboard.Poll(fixture.KeyboardState);
+			}
 		}
 
 		/// <summary>Runs the game loop for the given number of frames (1/60 s each).</summary>
 		public void Step(int frames = 1)
 		{
 			for (int i = 0; i < frames; i++)
-			{
-				mouse.Poll(MouseState);
-				keyboard.Poll(KeyboardState);
 				Game.RunOneFrame();
-			}
 		}
 
 		/// <summary>Steps until the condition holds; false if it did not within the frames given.</summary>

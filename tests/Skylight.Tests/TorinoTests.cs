@@ -112,7 +112,7 @@ namespace Skylight.Tests
 		}
 
 		[Fact]
-		public void AnEnemyKillsHimUnlessGodAndRescueGivesUpALife()
+		public void AnEnemyKillsHimUnlessGodAndRescueFreesHim()
 		{
 			Add(ActorClass.Toge, 2, 254);
 			torino.IsGod = true;
@@ -129,21 +129,22 @@ namespace Skylight.Tests
 			Assert.True(RunUntil(() => torino.Position.X >= 3));
 			Assert.Equal(2, score.Left);
 
-			RunUntil(() => !torino.IsImmune);
+			// Walled in, the click on him fades the blocks beside and above him; the floor stays.
+			torino.SetFieldMap(8, 254);
+			field[254, 7] = field[254, 9] = field[253, 8] = Wall;
 			torino.Rescue();
-			Assert.Equal(1, score.Left);
-			Assert.True(torino.IsImmune);
+			Assert.Equal(0, field[254, 7] + field[254, 9] + field[253, 8]);
+			Assert.NotEqual(0, field[255, 8]);
 		}
 
 		[Fact]
-		public void CollectsStarsAndEggsEvenWhileImmune()
+		public void CollectsStarsAndEggs()
 		{
-			torino.Rescue();
 			var items = new[] { Add(ActorClass.Star100, 1, 254), Add(ActorClass.Star300, 2, 254), Add(ActorClass.Egg, 3, 254) };
 
 			Assert.True(RunUntil(() => Array.TrueForAll(items, x => !x.IsActive)));
 			Assert.Equal(900, score.Score);
-			Assert.Equal(3, score.Left);
+			Assert.Equal(4, score.Left); // the egg is a life
 		}
 
 		[Fact]

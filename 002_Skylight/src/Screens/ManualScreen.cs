@@ -39,9 +39,7 @@ namespace Skylight.Screens
 
 		protected override void HandleInput(GameTime gameTime)
 		{
-			// The mouse button is checked as held, not newly pressed, so a held click turns a page
-			// every frame.
-			if(Input.LeftButton == MouseButtonState.Pressed || Input.Keyboard.IsNewPressed(Keys.Space))
+			if(Input.LeftButton == MouseButtonState.NewPressed || Input.Keyboard.IsNewPressed(Keys.Space))
 			{
 				pageNo = (pageNo + 1) % texPages.Count;
 			}

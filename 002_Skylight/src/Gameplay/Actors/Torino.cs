@@ -80,11 +80,16 @@ namespace Skylight.Gameplay.Actors
         }
 
         /// <summary>
-        /// The player gives up this life, e.g. when Torino is stuck: he dies and is reborn, immune.
+        /// Frees a stuck Torino: the blocks beside him and above his head fade out; the floor stays.
         /// </summary>
         public void Rescue()
         {
-            Die();
+            bool faded = false;
+            for (int row = Math.Max(to.Y - 1, 0); row <= to.Y; row++)
+                for (int col = Math.Max(to.X - 1, 0); col <= Math.Min(to.X + 1, Field.Columns - 1); col++)
+                    faded |= Field.FadeOutBlock(row, col);
+            if (faded)
+                Singleton<AudioPlayer>.Instance.Play(SoundEffect.FadeOutBlock);
         }
 
         public void Hit(Actor actor)

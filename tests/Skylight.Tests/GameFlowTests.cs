@@ -1,0 +1,170 @@
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework.Input;
+using Skylight.Gameplay;
+using Skylight.Screens;
+using Xunit;
+
+namespace Skylight.Tests
+{
+	/// <summary>
+	/// A game as the user plays it, from the title menu to the title again, driven through the game's
+	/// own mouse and keyboard (positions from the screens' layouts, 800x600). It runs as the trial.
+	/// </summary>
+	[Collection("Game")]
+	public class GameFlowTests
+	{
+		private readonly GameFixture fixture;
+
+		public GameFlowTests(GameFixture fixture)
+		{
+			this.fixture = fixture;
+			fixture.MouseState = new MouseState();
+			fixture.KeyboardState = new KeyboardState();
+			fixture.Game.Reset();
+		}
+
+		private bool Top<T>() where T : class
+		{
+			var screens = fixture.Screens;
+			return screens.Length > 0 && screens[screens.Length - 1] is T;
+		}
+
+		private bool Only<T>() where T : class
+		{
+			return fixture.Screens.Length == 1 && Top<T>();
+		}
+
+		/// <summary>Logo (clicked away), title, click to start, the menu's Play button.</summary>
+		private void OpenDifficultySelect()
+		{
+			fixture.Click(400, 300);
+			Assert.True(fixture.StepUntil(() => Only<TitleScreen>()));
+			fixture.Step(40);
+			fixture.Click(400, 300);
+			fixture.Step(60);
+			fixture.Click(350, 270);
+			Assert.True(fixture.StepUntil(() => Top<DifficultySelectScreen>(), 2));
+			fixture.Step(20);
+		}
+
+		private GameplayManager StartGame()
+		{
+			fixture.Click(400, 385);
+			Assert.True(fixture.StepUntil(() => Only<GameplayScreen>()));
+			var screen = fixture.Screens[0];
+			return (GameplayManager)typeof(GameplayScreen).GetField("gameplayManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+		}
+
+		/// <summary>Climbs the stage's lines as Torino's step-ups report them, then waits for the result.</summary>
+		private void ClearStage(GameplayManager gameplay)
+		{
+			while (gameplay.ScoreManager.CurrentSteps < gameplay.stageManager.TotalLines)
+				gameplay.ScoreManager.NotifyStepUp();
+			Assert.True(fixture.StepUntil(() => Top<StageResultScreen>(), 240), "DBG round " + gameplay.Round + " steps " + gameplay.ScoreManager.CurrentSteps + "/" + gameplay.stageManager.TotalLines + " left " + gameplay.ScoreManager.Left + " lose " + gameplay.actorManager.Torino.IsLose + " screens " + string.Join(",", fixture.Screens.Select(x => x.GetType().Name + ":" + x.ScreenState)));
+		}
+
+		[Fact]
+		public void PlayOpensDifficultySelectWhoseArrowsPickTheDifficultyAndStartBeginsGameplay()
+		{
+			OpenDifficultySelect();
+			fixture.Click(497, 300);
+			fixture.Click(497, 300);
+			fixture.Click(318, 300);
+
+			var gameplay = StartGame();
+
+			Assert.Equal(Difficulty.Hard, gameplay.Difficulty);
+		}
+
+		[Fact]
+		public void EscapePausesAndThePauseWindowsExitGoesToTheTotalResultThenTheTitle()
+		{
+			OpenDifficultySelect();
+			var gameplay = StartGame();
+			fixture.Step(60);
+
+			fixture.Press(Keys.Escape);
+			Assert.True(fixture.StepUntil(() => Top<PauseScreen>(), 2));
+			Assert.True(gameplay.Paused);
+			fixture.Step(20);
+			fixture.Click(400, 310);
+
+			Assert.True(fixture.StepUntil(() => Only<TotalResultScreen>(), 180));
+			fixture.Step(70);
+			fixture.Click(400, 300);
+			Assert.True(fixture.StepUntil(() => Only<TitleScreen>(), 180));
+		}
+
+		[Fact]
+		public void TheTrialPlaysStageIndex1TwiceWithItsResultsThenEndsAtTheTotalResult()
+		{
+			OpenDifficultySelect();
+			var gameplay = StartGame();
+
+			for (int round = 1; round <= 2; round++)
+			{
+				Assert.Equal(1, gameplay.stageManager.CurrentStageNo);
+				Assert.Equal(round, gameplay.Round);
+				ClearStage(gameplay);
+				fixture.Click(400, 300);
+				fixture.Click(400, 300);
+				Assert.True(fixture.StepUntil(() => !fixture.Screens.Any(s => s is StageResultScreen), 60));
+			}
+
+			Assert.True(fixture.StepUntil(() => Only<TotalResultScreen>(), 180));
+			Assert.Equal("NNN", gameplay.ScoreManager.GetTotalRank());
+		}
+
+		/// <summary>Clicks a key of the name entry's on-screen keyboard (rows of 16 panels of 40 px from (64, 180)).</summary>
+		private void Type(char c)
+		{
+			int i = (c - ' ') / 16, j = (c - ' ') % 16;
+			fixture.Click(84 + 40 * j, 200 + 40 * i);
+		}
+
+		[Fact]
+		public void ARankedScoreIsNamedOnTheKeyboardThenShownInTheRankingWhoseBackLeadsToTheTitle()
+		{
+			var ranking = fixture.Game.GameProfile.Ranking;
+			ranking.CheckRankIn(Difficulty.Hard, 77777, out _, out int place);
+			fixture.Game.ScreenManager.RemoveScreen(fixture.Screens.Single());
+			fixture.Game.ScreenManager.AddScreen(new TotalResultScreen(Difficulty.Hard, 77777, "NNN"));
+			fixture.Step(70);
+			fixture.Click(400, 300);
+			Assert.True(fixture.StepUntil(() => Only<NameEntryScreen>(), 180));
+			fixture.Step(40);
+
+			foreach (char c in "Sky-Light 9")
+				Type(c);
+			fixture.Click(684, 400);
+			Type('!');
+			fixture.Click(400, 510);
+
+			Assert.True(fixture.StepUntil(() => Only<RankingScreen>(), 120));
+			ranking.GetScoreData(Difficulty.Hard, place, out string name, out int score, out _);
+			Assert.Equal(("Sky-Light!", 77777), (name, score));
+
+			var tab = typeof(RankingScreen).GetNestedType("DifficultyTab", BindingFlags.NonPublic).GetProperty("CurrentDifficulty");
+			Assert.Equal(Difficulty.Hard, tab.GetValue(null));
+			fixture.Step(30);
+			fixture.Click(400, 580);
+			Assert.Equal(Difficulty.Expert, tab.GetValue(null));
+
+			fixture.Click(695, 548);
+			Assert.True(fixture.StepUntil(() => Only<TitleScreen>(), 120));
+		}
+
+		[Fact]
+		public void GameOverWhenTorinoIsLostWithNoLivesLeftEndsAtTheTotalResult()
+		{
+			OpenDifficultySelect();
+			var gameplay = StartGame();
+
+			for (int i = 0; i <= ScoreManager.InitialLeft; i++)
+				gameplay.Rescue();
+
+			Assert.True(fixture.StepUntil(() => Only<TotalResultScreen>(), 360));
+		}
+	}
+}
