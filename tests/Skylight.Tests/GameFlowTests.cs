@@ -1,7 +1,9 @@
+using System;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework.Input;
 using Skylight.Gameplay;
+using Skylight.Runtime;
 using Skylight.Screens;
 using Xunit;
 
@@ -61,7 +63,9 @@ namespace Skylight.Tests
 		{
 			while (gameplay.ScoreManager.CurrentSteps < gameplay.stageManager.TotalLines)
 				gameplay.ScoreManager.NotifyStepUp();
-			Assert.True(fixture.StepUntil(() => Top<StageResultScreen>(), 240), "DBG round " + gameplay.Round + " steps " + gameplay.ScoreManager.CurrentSteps + "/" + gameplay.stageManager.TotalLines + " left " + gameplay.ScoreManager.Left + " lose " + gameplay.actorManager.Torino.IsLose + " screens " + string.Join(",", fixture.Screens.Select(x => x.GetType().Name + ":" + x.ScreenState)));
+			int score = gameplay.ScoreManager.Score;
+			Assert.True(fixture.StepUntil(() => Top<StageResultScreen>(), 240));
+			Assert.True(gameplay.ScoreManager.Score > score); // the result's bonuses
 		}
 
 		[Fact]
@@ -160,9 +164,11 @@ namespace Skylight.Tests
 		{
 			OpenDifficultySelect();
 			var gameplay = StartGame();
+			var torino = gameplay.actorManager.Torino;
 
-			for (int i = 0; i <= ScoreManager.InitialLeft; i++)
-				gameplay.Rescue();
+			gameplay.ScoreManager.Left = 0;
+			gameplay.actorManager.AddActor(ActorClass.Toge).SetFieldMap((int)Math.Round(torino.Position.X), (int)torino.Position.Y);
+			Assert.True(fixture.StepUntil(() => torino.IsLose, 30));
 
 			Assert.True(fixture.StepUntil(() => Only<TotalResultScreen>(), 360));
 		}

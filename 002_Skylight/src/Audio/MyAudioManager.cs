@@ -38,8 +38,8 @@ namespace Skylight.Audio
             // Bank and category names here must match those authored in Audio.xgs, or the lookups
             // below fail.
             WaveBanks.Add("Audio/Sound Wave Bank.xwb");
-            // The music wave bank uses the offset and packet-size overload, which streams it
-            // instead of loading it whole.
+            // The music wave bank uses the offset and packet-size overload meant for streaming;
+            // MonoGame cannot stream XACT, so AudioManager loads it whole.
             WaveBanks.Add("Audio/Music Wave Bank.xwb", 0, 16);
             SoundBanks.Add("Sound", "Audio/Sound Bank.xsb");
             SoundBanks.Add("Music", "Audio/Music Bank.xsb");
