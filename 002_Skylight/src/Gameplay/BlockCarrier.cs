@@ -5,7 +5,6 @@ using Skylight.Gameplay.Actors;
 using Skylight.Gameplay.Effects;
 using Skylight.Screens;
 using Skylight.UI;
-using Valnebex.Xna.Extensions;
 using Valnebex.Xna.Toolkit.Components;
 using Valnebex.Xna.Toolkit.Utilities;
 
@@ -99,7 +98,6 @@ namespace Skylight.Gameplay
 
             // Shadow and block at the field's scale, as the holder draws a hovered block.
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
-            spriteBatch.GraphicsDevice.SetAllTextureFilter(0, TextureFilter.Point);
             blockSprite.DrawFlash(spriteBatch, Block.Shape, Block.Rotation, position + new Vector2(2, 3), 2f, new Color(0, 0, 0, 128));
             blockSprite.Draw(spriteBatch, Block, position, 2f, Color.White);
             spriteBatch.End();

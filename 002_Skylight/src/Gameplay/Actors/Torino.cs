@@ -236,9 +236,8 @@ namespace Skylight.Gameplay.Actors
         {
             // Patterns have no flip of their own here, so the facing is put on the current one.
             CurrentPattern.Effects = SpriteEffects;
-            // His own batch, set up as the actor lists set theirs.
+            // His own batch, blended as the actor lists blend theirs.
             drawManager.Begin(BlendState.NonPremultiplied, SpriteSortMode.Deferred);
-            drawManager.SetAllTextureFilter(0, TextureFilter.Point);
             base.Draw(gameTime, drawManager);
             drawManager.End();
         }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Valnebex.Xna.Extensions;
 using Valnebex.Xna.Toolkit.Utilities;
 
 namespace Skylight.Gameplay.Effects
@@ -47,7 +46,6 @@ namespace Skylight.Gameplay.Effects
             BlockSprite blockSprite = Singleton<BlockSprite>.Instance;
 
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
-            spriteBatch.GraphicsDevice.SetAllTextureFilter(0, TextureFilter.Point);
             foreach (var x in tiles)
             {
                 blockSprite.DrawTile(spriteBatch, x.Tile, (int)x.Position.X, (int)x.Position.Y, 2f,
