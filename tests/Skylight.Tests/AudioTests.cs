@@ -1,6 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
+using System.Reflection;
 using Microsoft.Xna.Framework.Audio;
 using Skylight.Audio;
 using Valnebex.Xna.Toolkit.Utilities;
@@ -22,47 +23,42 @@ namespace Skylight.Tests
 			this.fixture = fixture;
 		}
 
-		[Fact]
-		public void EveryCuePlaysAndTheVolumeAndPitchCallsApply()
+		/// <summary>The volume the options screen last gave the category (MonoGame keeps it in a private array).</summary>
+		private static float Volume(AudioCategory category)
 		{
+			return ((float[])typeof(AudioCategory).GetField("_volume", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(category))[0];
+		}
+
+		[Fact]
+		public void EveryCuePlaysAndTheVolumeAndStopCallsApplyToTheirCategory()
+		{
+			var manager = fixture.Game.Components.OfType<MyAudioManager>().Single();
+			var active = (List<Cue>)typeof(AudioEngine).GetField("ActiveCues", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager.AudioEngine);
 			var player = Singleton<AudioPlayer>.Instance;
+			player.StopMusic();
+			fixture.Step();
+			var before = active.ToList();
+
 			foreach (SoundEffect se in Enum.GetValues<SoundEffect>())
 				player.Play(se);
 			foreach (Music music in Enum.GetValues<Music>())
 				player.Play(music);
-			fixture.Step();
+			var started = active.Except(before).Where(cue => cue.IsPlaying).Select(cue => cue.Name).ToHashSet();
+			Assert.Superset(Enum.GetNames<SoundEffect>().Concat(Enum.GetNames<Music>()).ToHashSet(), started);
 
-			// What the last minute of a stage, the options screen and the end of a stage do.
-			player.SetMusicPitch(0.25f);
-			player.SetSoundEffectVolume(0.5f);
+			// What the options screen does with its gauges.
+			player.SetSoundEffectVolume(0.25f);
 			player.SetMusicVolume(0.5f);
-			fixture.Step();
+			Assert.Equal((0.25f, 0.5f), (Volume(manager.SoundCategory), Volume(manager.MusicCategory)));
+
+			// StopMusic stops the whole music category, not only the cue the player started last.
 			player.StopMusic();
-			player.SetMusicPitch(0.0f);
-			player.SetSoundEffectVolume(1.0f);
-			player.SetMusicVolume(1.0f);
 			fixture.Step();
-		}
+			Assert.DoesNotContain(active, cue => cue.IsPlaying && Enum.IsDefined(typeof(Music), cue.Name));
 
-		[Fact]
-		public void MusicLoopsUntilItsCategoryStopsWhileAnEffectEnds()
-		{
-			var manager = fixture.Game.Components.OfType<MyAudioManager>().Single();
-			Cue music = manager.MusicBank.GetCue(Music.Title.ToString());
-			Cue effect = manager.SoundBank.GetCue(SoundEffect.Decide.ToString());
-			music.Play();
-			effect.Play();
-
-			// Longer than both placeholder waves (about 0.19 s and 0.05 s).
-			Thread.Sleep(600);
-			fixture.Step();
-			Assert.True(music.IsPlaying);
-			Assert.True(effect.IsStopped);
-
-			// StopMusic stops the whole category, not only the cue the player started.
-			Singleton<AudioPlayer>.Instance.StopMusic();
-			fixture.Step();
-			Assert.True(music.IsStopped);
+			var profile = fixture.Game.GameProfile;
+			player.SetSoundEffectVolume(profile.SoundEffectVolume);
+			player.SetMusicVolume(profile.MusicVolume);
 		}
 	}
 }

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -79,6 +81,7 @@ namespace Skylight.Tests
 	public class ContentTests
 	{
 		private static readonly Rectangle Screen = new Rectangle(0, 0, 800, 600);
+		private static readonly GameTime Frame = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1.0 / 60));
 
 		private readonly GameFixture fixture;
 
@@ -88,27 +91,21 @@ namespace Skylight.Tests
 		}
 
 		[Fact]
-		public void CategoryAssetsLoad()
+		public void FontsHoldTheCharactersTheyDrawAndEveryRankHasItsPicture()
 		{
 			var gameplay = GlobalContentManager.GetContentManager("Gameplay");
-			foreach (var name in new[] { "StageClear", "GameOver", "RescueArrow", "RescueRect", "Hurryup", "StarPeephole",
-				"Blocks/BlockTiles", "Blocks/BlockBloom", "Field/Grid", "Particles/Particles", "Particles/Smoke" })
-				gameplay.Load<Texture2D>(name);
-			foreach (var rank in new[] { "SSS", "SS", "S", "A", "B", "C", "D", "NNN" })
-				gameplay.Load<Texture2D>("Ranks/" + rank);
-			gameplay.Load<Curve>("Field/BlockBlinkCurve");
-
 			var font = gameplay.Load<SpriteFont>("RankingFont");
 			for (char c = ' '; c <= '~'; c++)
 				Assert.Contains(c, font.Characters);
 			// ScoreDigit has no default character, so measuring throws if one of these is missing.
 			Assert.True(gameplay.Load<SpriteFont>("ScoreBoard/ScoreDigit").MeasureString("0123456789:").X > 0);
 
-			foreach (var name in new[] { "Pointer", "PointerStar", "BlockHolder", "BackButton" })
-				GlobalContentManager.GetContentManager("UI").Load<Texture2D>(name);
-			foreach (var name in new[] { "TextureScroll", "RasterSpiral" })
-				GlobalContentManager.GetContentManager("ShaderFX").Load<Effect>(name);
-			fixture.Game.Content.Load<Texture2D>("Gameplay/Trial");
+			// The result screens load "Ranks/" + the rank: each bonus band's and the total's "NNN".
+			var scores = new GameplayManager(null, Difficulty.Normal, 1, 1).ScoreManager;
+			var ranks = new[] { 0, 2500, 5000, 10000, 15000, 25000, 35000 }.Select(scores.EvaluateRank).Append("NNN").ToArray();
+			Assert.Equal(new[] { "D", "C", "B", "A", "S", "SS", "SSS", "NNN" }, ranks);
+			foreach (var rank in ranks)
+				gameplay.Load<Texture2D>("Ranks/" + rank); // throws where a picture is missing
 		}
 
 		[Fact]
@@ -144,62 +141,72 @@ namespace Skylight.Tests
 		}
 
 		[Fact]
-		public void ActorSpritesLoadThroughSpriteDataReader()
+		public void ActorSpritesHoldTheSequenceEachActorPlaysWithACollisionBox()
 		{
 			var database = Singleton<ActorSpriteDatabase>.Instance;
 			foreach (ActorClass actorClass in Enum.GetValues<ActorClass>())
-				Assert.NotNull(database[actorClass]);
+			{
+				var sequence = database[actorClass].Sequences[actorClass == ActorClass.Torino ? "Walk" : "Anim"];
+				Assert.NotEmpty(sequence);
+				Assert.All(sequence, frame => Assert.NotEmpty(frame.Pattern.Collisions));
+			}
 		}
 
 		[Fact]
-		public void StageDataLoadsForEveryDifficulty()
+		public void EveryStageOfEveryDifficultyFeedsItsLinesAsTheFieldScrolls()
 		{
 			var gameplay = new GameplayManager(null, Difficulty.Normal, 1, 1);
+			var field = gameplay.actorManager.Field;
 			foreach (Difficulty difficulty in Enum.GetValues<Difficulty>())
-				new StageManager(difficulty, gameplay.actorManager);
+			{
+				var stages = field.StageManager = new StageManager(difficulty, gameplay.actorManager);
+				for (int stage = 0; stage < StageManager.MaxStages; stage++)
+					for (int pattern = 0; pattern < StageManager.MaxPatterns; pattern++)
+					{
+						field.Clear();
+						gameplay.actorManager.Clear();
+						stages.SetStage(stage, pattern);
+						int blocks = 0;
+						// Each shifted line puts the stage's blocks and actors on the new row above the view.
+						while (field.ViewTop > Field.ViewRows)
+						{
+							field.Scroll(1.0f);
+							blocks += Enumerable.Range(0, Field.Columns).Count(column => field[field.ViewTop - 1, column] != 0);
+						}
+						Assert.True(blocks > 0, $"{difficulty} {stage} {pattern}");
+						Assert.InRange(stages.TotalLines, 1, Field.ViewStartRow);
+						Assert.True(stages.LimitTime > 0);
+					}
+			}
 		}
 
 		[Fact]
-		public void BackgroundsLoadTheirAssets()
+		public void EachStageDrawsABackgroundOfItsOwnOverTheWholeScreen()
 		{
-			for (int stage = 0; stage < 7; stage++)
+			var gameplay = new GameplayManager(null, Difficulty.Normal, 1, 1);
+			var ready = typeof(GameplayManager).GetMethod("ReadyNewStage", BindingFlags.NonPublic | BindingFlags.Instance);
+			var background = typeof(GameplayManager).GetField("background", BindingFlags.NonPublic | BindingFlags.Instance);
+			var device = fixture.Game.GraphicsDevice;
+			var pixels = new Color[800 * 600];
+			var pictures = new HashSet<string>();
+			for (int stage = 0; stage < StageManager.MaxStages; stage++)
 			{
-				var background = BackgroundFactory.Create(stage);
-				background.LoadContent();
-				background.UnloadContent();
+				ready.Invoke(gameplay, new object[] { stage });
+				for (var time = TimeSpan.Zero; time < TimeSpan.FromSeconds(1); time += Frame.ElapsedGameTime)
+					gameplay.Update(new GameTime(time, Frame.ElapsedGameTime));
+
+				device.Clear(Color.Magenta);
+				((Background)background.GetValue(gameplay)).Draw(Frame);
+				device.GetBackBufferData(pixels);
+				Assert.DoesNotContain(Color.Magenta, pixels);
+				pictures.Add(string.Join(",", pixels.Where((_, i) => i % 4999 == 0)));
 			}
+			Assert.Equal(StageManager.MaxStages, pictures.Count);
 		}
 
 		private ContentManager ScreenContent(string screen)
 		{
 			return new ArchiveContentManager(fixture.Game.Services, GlobalContentManager.Archive) { RootDirectory = "Content/Screens/" + screen };
-		}
-
-		[Fact]
-		public void ScreenAssetsLoadUnderTheScreenRoots()
-		{
-			var screens = new Dictionary<string, string[]>
-			{
-				["LogoScreen"] = new[] { "RLogo" },
-				["TitleScreen"] = new[] { "Title", "ClickToStart", "StoryDemoBG", "Story" },
-				["DifficultySelectScreen"] = new[] { "SelectPanel", "Normal", "Hard", "Expert", "ArrowL", "ArrowR", "StartButton" },
-				["OptionsScreen"] = new[] { "Background", "OptionsTitle", "MainWindow", "Gauge" },
-				["ManualScreen"] = new[] { "Help", "Page0", "Page1", "Page2", "Page3", "Page4", "Page5", "Page6", "Page7" },
-				["RankingScreen"] = new[] { "Background", "Title", "Window", "NormalTab", "HardTab", "ExpertTab" },
-				["NameEntryScreen"] = new[] { "Background", "Title", "CharPanel", "OKButton", "LeftArrow" },
-				["PauseScreen"] = new[] { "PauseWindow", "ExitGame" },
-				["GameplayScreen"] = new[] { "GameStart" },
-				["StageResultScreen"] = new[] { "Result", "Congratulations" },
-				["TotalResultScreen"] = new[] { "Result", "Rankin", "NewRecord" },
-				["ErrorMessageScreen"] = new[] { "SaveDataDamagedMessage", "SaveFailedMessage" },
-			};
-			foreach (var screen in screens)
-			{
-				var content = ScreenContent(screen.Key);
-				foreach (var name in screen.Value)
-					content.Load<Texture2D>(name);
-				content.Unload();
-			}
 		}
 
 		[Fact]

@@ -224,7 +224,7 @@ namespace Skylight.Tests
 		}
 
 		[Fact]
-		public void ADamagedSaveFileShowsTheErrorScreenAndDismissingItGoesOnToTheLogo()
+		public void ADamagedSaveFileShowsItsErrorThenTheLogoWhileAFailedSaveOnlyShowsItsOwn()
 		{
 			KeepingTheSaveFile(() =>
 			{
@@ -239,7 +239,18 @@ namespace Skylight.Tests
 				Assert.IsType<ErrorMessageScreen>(Assert.Single(fixture.Screens));
 
 				fixture.Click(400, 300);
-				Assert.IsType<LogoScreen>(Assert.Single(fixture.Screens));
+				var logo = Assert.IsType<LogoScreen>(Assert.Single(fixture.Screens));
+
+				// A folder in the save file's place makes the write fail.
+				File.Delete(saveFile);
+				Directory.CreateDirectory(saveFile);
+				try { Assert.False(fixture.Game.GameProfile.Save()); }
+				finally { Directory.Delete(saveFile); }
+				fixture.Step(10);
+				Assert.IsType<ErrorMessageScreen>(Top);
+				fixture.Click(400, 300);
+				Assert.True(fixture.StepUntil(() => !(Top is ErrorMessageScreen), 60));
+				Assert.Same(logo, Assert.Single(fixture.Screens));
 			});
 		}
 	}

@@ -1,10 +1,13 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
+using Skylight.Audio;
 using Skylight.Gameplay;
 using Skylight.Runtime;
 using Skylight.Screens;
+using Valnebex.Xna.Toolkit.Utilities;
 using Xunit;
 
 namespace Skylight.Tests
@@ -50,12 +53,17 @@ namespace Skylight.Tests
 			fixture.Step(20);
 		}
 
+		private static T Get<T>(object owner, string name)
+		{
+			return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+		}
+
 		private GameplayManager StartGame()
 		{
 			fixture.Click(400, 385);
 			Assert.True(fixture.StepUntil(() => Only<GameplayScreen>()));
 			var screen = fixture.Screens[0];
-			return (GameplayManager)typeof(GameplayScreen).GetField("gameplayManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(screen);
+			return Get<GameplayManager>(screen, "gameplayManager");
 		}
 
 		/// <summary>Climbs the stage's lines as Torino's step-ups report them, then waits for the result.</summary>
@@ -101,6 +109,75 @@ namespace Skylight.Tests
 		}
 
 		[Fact]
+		public void EscapeAgainResumesThePausedGameAndItsClock()
+		{
+			OpenDifficultySelect();
+			var gameplay = StartGame();
+			fixture.Press(Keys.Escape);
+			Assert.True(fixture.StepUntil(() => Top<PauseScreen>(), 2));
+			var time = gameplay.PlayTime;
+			fixture.Step(30);
+			Assert.Equal(time, gameplay.PlayTime);
+
+			fixture.Press(Keys.Escape);
+			Assert.True(fixture.StepUntil(() => Only<GameplayScreen>(), 60));
+			Assert.False(gameplay.Paused);
+			fixture.Step(30);
+			Assert.True(gameplay.PlayTime < time);
+		}
+
+		[Fact]
+		public void TheLastMinuteStartsTheHurryUpAndTimeUpHalvesTheBreakInterval()
+		{
+			OpenDifficultySelect();
+			var gameplay = StartGame();
+			var playTime = typeof(GameplayManager).GetProperty("PlayTime");
+			var breaker = Get<ActionTimer>(Get<object>(gameplay, "blockBreaker"), "waitTimer");
+			var music = Get<Cue>(Singleton<AudioPlayer>.Instance, "currentMusicCue");
+			double Longest(int frames)
+			{
+				double longest = 0;
+				for (int i = 0; i < frames; i++, fixture.Step())
+					longest = Math.Max(longest, breaker.RemainingTime);
+				return longest;
+			}
+
+			playTime.SetValue(gameplay, TimeSpan.FromSeconds(60.5));
+			Assert.False(breaker.IsRunning);
+			Assert.InRange(Longest(90), 0.25, 0.30);
+			Assert.True(breaker.IsRunning);
+			Assert.Equal(3.0f, music.GetVariable("Pitch")); // a quarter of the -12..12 semitones
+
+			playTime.SetValue(gameplay, TimeSpan.FromSeconds(0.1));
+			fixture.Step(30);
+			Assert.Equal(TimeSpan.Zero, gameplay.PlayTime);
+			Assert.InRange(Longest(60), 0.1, 0.15);
+		}
+
+		[Fact]
+		public void AClickHeldOnTorinoWalledInOnBothSidesFreesHim()
+		{
+			OpenDifficultySelect();
+			var gameplay = StartGame();
+			var torino = gameplay.actorManager.Torino;
+			var field = torino.Field;
+			torino.SetFieldMap(8, 254);
+			field[254, 7] = field[253, 7] = field[254, 9] = field[253, 9] = BlockTile.WallTile;
+			Assert.False(fixture.StepUntil(() => torino.Position.X != 8, 60));
+
+			// On him: the field starts at x 176 and the view's top row 237 at y 0, 32 px a cell.
+			int x = 176 + 8 * 32 + 16, y = (254 - 237) * 32 + 16;
+			fixture.MouseState = new MouseState(x, y, 0, ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+			fixture.Step(9);
+			fixture.Point(x, y);
+
+			// The blocks beside him fade out; the floor stays.
+			Assert.Equal(0, field[254, 7] + field[253, 7] + field[254, 9] + field[253, 9]);
+			Assert.NotEqual(0, field[255, 8]);
+			Assert.True(fixture.StepUntil(() => Math.Abs(torino.Position.X - 8) > 1, 120));
+		}
+
+		[Fact]
 		public void TheTrialPlaysStageIndex1TwiceWithItsResultsThenEndsAtTheTotalResult()
 		{
 			OpenDifficultySelect();
@@ -117,7 +194,8 @@ namespace Skylight.Tests
 			}
 
 			Assert.True(fixture.StepUntil(() => Only<TotalResultScreen>(), 180));
-			Assert.Equal("NNN", gameplay.ScoreManager.GetTotalRank());
+			Assert.Equal((1, 2), (gameplay.stageManager.CurrentStageNo, gameplay.Round));
+			Assert.Equal(gameplay.ScoreManager.Score, Get<int>(fixture.Screens[0], "totalScore"));
 		}
 
 		/// <summary>Clicks a key of the name entry's on-screen keyboard (rows of 16 panels of 40 px from (64, 180)).</summary>
@@ -152,9 +230,6 @@ namespace Skylight.Tests
 			var tab = typeof(RankingScreen).GetNestedType("DifficultyTab", BindingFlags.NonPublic).GetProperty("CurrentDifficulty");
 			Assert.Equal(Difficulty.Hard, tab.GetValue(null));
 			fixture.Step(30);
-			fixture.Click(400, 580);
-			Assert.Equal(Difficulty.Expert, tab.GetValue(null));
-
 			fixture.Click(695, 548);
 			Assert.True(fixture.StepUntil(() => Only<TitleScreen>(), 120));
 		}

@@ -1,8 +1,10 @@
 using System;
+using System.Reflection;
 using Microsoft.Xna.Framework;
 using Skylight.Gameplay;
 using Skylight.Gameplay.Actors;
 using Skylight.Runtime;
+using Valnebex.Xna.Toolkit.Utilities;
 using Xunit;
 
 namespace Skylight.Tests
@@ -112,7 +114,7 @@ namespace Skylight.Tests
 		}
 
 		[Fact]
-		public void AnEnemyKillsHimUnlessGodAndRescueFreesHim()
+		public void AnEnemyKillsHimUnlessGod()
 		{
 			Add(ActorClass.Toge, 2, 254);
 			torino.IsGod = true;
@@ -128,13 +130,28 @@ namespace Skylight.Tests
 			// Immune, he walks through the spikes unharmed.
 			Assert.True(RunUntil(() => torino.Position.X >= 3));
 			Assert.Equal(2, score.Left);
+		}
 
-			// Walled in, the click on him fades the blocks beside and above him; the floor stays.
-			torino.SetFieldMap(8, 254);
-			field[254, 7] = field[254, 9] = field[253, 8] = Wall;
-			torino.Rescue();
-			Assert.Equal(0, field[254, 7] + field[254, 9] + field[253, 8]);
-			Assert.NotEqual(0, field[255, 8]);
+		[Fact]
+		public void ABirdFlyingIntoHimCostsALife()
+		{
+			Add(ActorClass.Bird, 8, 254); // a left bird: it flies left once he is within three rows
+
+			Assert.True(RunUntil(() => score.Left == 2));
+			Assert.True(torino.IsImmune);
+		}
+
+		[Fact]
+		public void TimeUpBeforeAnyScrollBreaksTheFloorAndHisFallsCostLivesUntilGameOver()
+		{
+			var state = (StateManager<GameplayManager>)typeof(GameplayManager).GetField("state", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gameplay);
+			// A second left: then the breaker sweeps the floor under him, from the view's last row up.
+			typeof(GameplayManager).GetProperty("PlayTime").SetValue(gameplay, TimeSpan.FromSeconds(1));
+			for (int i = 0; i < 60 * 60 && state.CurrentState?.Name != "GameOver"; i++)
+				gameplay.Update(Frame);
+
+			Assert.Equal("GameOver", state.CurrentState.Name);
+			Assert.True(torino.IsLose);
 		}
 
 		[Fact]

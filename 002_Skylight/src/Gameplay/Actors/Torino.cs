@@ -187,8 +187,9 @@ namespace Skylight.Gameplay.Actors
             else if (to.Y > from.Y)
             {
                 ScoreManager.NotifyStepDown();
-                // The rows below the view are cleared as it scrolls, so nothing can catch him there.
-                if (to.Y >= Field.View.Bottom)
+                // The rows below the view are cleared as it scrolls, so nothing can catch him there;
+                // the view's last row is drawn cut off at the bottom edge, so a fall into it counts too.
+                if (to.Y >= Field.View.Bottom - 1)
                 {
                     Die();
                 }
