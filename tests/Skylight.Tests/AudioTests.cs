@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework.Audio;
 using Skylight.Audio;
 using Valnebex.Xna.Toolkit.Utilities;
@@ -26,14 +25,14 @@ namespace Skylight.Tests
 		/// <summary>The volume the options screen last gave the category (MonoGame keeps it in a private array).</summary>
 		private static float Volume(AudioCategory category)
 		{
-			return ((float[])typeof(AudioCategory).GetField("_volume", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(category))[0];
+			return GameFixture.Field<float[]>(category, "_volume")[0];
 		}
 
 		[Fact]
 		public void EveryCuePlaysAndTheVolumeAndStopCallsApplyToTheirCategory()
 		{
 			var manager = fixture.Game.Components.OfType<MyAudioManager>().Single();
-			var active = (List<Cue>)typeof(AudioEngine).GetField("ActiveCues", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager.AudioEngine);
+			var active = GameFixture.Field<List<Cue>>(manager.AudioEngine, "ActiveCues");
 			var player = Singleton<AudioPlayer>.Instance;
 			player.StopMusic();
 			fixture.Step();

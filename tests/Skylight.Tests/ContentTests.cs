@@ -185,7 +185,6 @@ namespace Skylight.Tests
 		{
 			var gameplay = new GameplayManager(null, Difficulty.Normal, 1, 1);
 			var ready = typeof(GameplayManager).GetMethod("ReadyNewStage", BindingFlags.NonPublic | BindingFlags.Instance);
-			var background = typeof(GameplayManager).GetField("background", BindingFlags.NonPublic | BindingFlags.Instance);
 			var device = fixture.Game.GraphicsDevice;
 			var pixels = new Color[800 * 600];
 			var pictures = new HashSet<string>();
@@ -196,7 +195,7 @@ namespace Skylight.Tests
 					gameplay.Update(new GameTime(time, Frame.ElapsedGameTime));
 
 				device.Clear(Color.Magenta);
-				((Background)background.GetValue(gameplay)).Draw(Frame);
+				GameFixture.Field<Background>(gameplay, "background").Draw(Frame);
 				device.GetBackBufferData(pixels);
 				Assert.DoesNotContain(Color.Magenta, pixels);
 				pictures.Add(string.Join(",", pixels.Where((_, i) => i % 4999 == 0)));

@@ -34,14 +34,9 @@ namespace Skylight.Tests
 			get { return fixture.Screens.LastOrDefault(); }
 		}
 
-		private static T Field<T>(object owner, string name)
-		{
-			return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-		}
-
 		private static string TitleState(GameScreen title)
 		{
-			return Field<StateManager<TitleScreen>>(title, "state").CurrentState.Name;
+			return GameFixture.Field<StateManager<TitleScreen>>(title, "state").CurrentState.Name;
 		}
 
 		/// <summary>Holds the left button down for some frames, as a hand does (9 frames = 150 ms).</summary>
@@ -153,7 +148,7 @@ namespace Skylight.Tests
 
 			Hold(400, 300, 9);
 			Hold(400, 300, 9);
-			Assert.Equal(2, Field<int>(Top, "pageNo"));
+			Assert.Equal(2, GameFixture.Field<int>(Top, "pageNo"));
 
 			fixture.Press(Keys.Escape);
 			BackToMenu();

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Microsoft.Xna.Framework.Input;
 using Valnebex.Xna.Toolkit.Components;
 using Xunit;
@@ -93,6 +94,12 @@ namespace Skylight.Tests
 			Step();
 			KeyboardState = new KeyboardState();
 			Step();
+		}
+
+		/// <summary>A private field of the game's own objects, read as the tests need it.</summary>
+		internal static T Field<T>(object owner, string name)
+		{
+			return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 		}
 
 		/// <summary>The screens from bottom to top.</summary>

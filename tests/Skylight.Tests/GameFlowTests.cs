@@ -53,17 +53,12 @@ namespace Skylight.Tests
 			fixture.Step(20);
 		}
 
-		private static T Get<T>(object owner, string name)
-		{
-			return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-		}
-
 		private GameplayManager StartGame()
 		{
 			fixture.Click(400, 385);
 			Assert.True(fixture.StepUntil(() => Only<GameplayScreen>()));
 			var screen = fixture.Screens[0];
-			return Get<GameplayManager>(screen, "gameplayManager");
+			return GameFixture.Field<GameplayManager>(screen, "gameplayManager");
 		}
 
 		/// <summary>Climbs the stage's lines as Torino's step-ups report them, then waits for the result.</summary>
@@ -132,8 +127,8 @@ namespace Skylight.Tests
 			OpenDifficultySelect();
 			var gameplay = StartGame();
 			var playTime = typeof(GameplayManager).GetProperty("PlayTime");
-			var breaker = Get<ActionTimer>(Get<object>(gameplay, "blockBreaker"), "waitTimer");
-			var music = Get<Cue>(Singleton<AudioPlayer>.Instance, "currentMusicCue");
+			var breaker = GameFixture.Field<ActionTimer>(GameFixture.Field<object>(gameplay, "blockBreaker"), "waitTimer");
+			var music = GameFixture.Field<Cue>(Singleton<AudioPlayer>.Instance, "currentMusicCue");
 			double Longest(int frames)
 			{
 				double longest = 0;
@@ -195,7 +190,7 @@ namespace Skylight.Tests
 
 			Assert.True(fixture.StepUntil(() => Only<TotalResultScreen>(), 180));
 			Assert.Equal((1, 2), (gameplay.stageManager.CurrentStageNo, gameplay.Round));
-			Assert.Equal(gameplay.ScoreManager.Score, Get<int>(fixture.Screens[0], "totalScore"));
+			Assert.Equal(gameplay.ScoreManager.Score, GameFixture.Field<int>(fixture.Screens[0], "totalScore"));
 		}
 
 		/// <summary>Clicks a key of the name entry's on-screen keyboard (rows of 16 panels of 40 px from (64, 180)).</summary>

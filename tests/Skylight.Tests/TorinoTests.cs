@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Skylight.Gameplay;
 using Skylight.Gameplay.Actors;
@@ -144,7 +143,7 @@ namespace Skylight.Tests
 		[Fact]
 		public void TimeUpBeforeAnyScrollBreaksTheFloorAndHisFallsCostLivesUntilGameOver()
 		{
-			var state = (StateManager<GameplayManager>)typeof(GameplayManager).GetField("state", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gameplay);
+			var state = GameFixture.Field<StateManager<GameplayManager>>(gameplay, "state");
 			// A second left: then the breaker sweeps the floor under him, from the view's last row up.
 			typeof(GameplayManager).GetProperty("PlayTime").SetValue(gameplay, TimeSpan.FromSeconds(1));
 			for (int i = 0; i < 60 * 60 && state.CurrentState?.Name != "GameOver"; i++)
