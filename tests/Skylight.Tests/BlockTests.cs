@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -34,10 +33,9 @@ namespace Skylight.Tests
 		{
 			this.fixture = fixture;
 			var gameplay = new GameplayManager(null, Difficulty.Normal, 1, 1);
-			T Get<T>(string name) => (T)typeof(GameplayManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gameplay);
-			field = Get<Field>("field");
-			holders = Get<BlockHolderSet>("blockHolderSet");
-			carrier = Get<BlockCarrier>("carrier");
+			field = GameFixture.Field<Field>(gameplay, "field");
+			holders = GameFixture.Field<BlockHolderSet>(gameplay, "blockHolderSet");
+			carrier = GameFixture.Field<BlockCarrier>(gameplay, "carrier");
 			gameplay.actorManager.Clear(); // Torino alone, at column 0, row 254
 			var services = fixture.Game.Services;
 			input = (InputManager)services.GetService(typeof(InputManager));
@@ -62,7 +60,7 @@ namespace Skylight.Tests
 		/// <summary>Gives the first holder an L block (.# / .# / ##), hovers it, turns it with the keys and grabs it.</summary>
 		private BlockHolder Grab(params Keys[] turnWhileHovered)
 		{
-			var list = (List<BlockHolder>)typeof(BlockHolderSet).GetField("holders", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(holders);
+			var list = GameFixture.Field<List<BlockHolder>>(holders, "holders");
 			var holder = list[0];
 			typeof(BlockHolder).GetProperty("Block").SetValue(holder, new Block(BlockShape.No5));
 			Frame(Slot); Frame(Slot); Frame(Slot);
