@@ -59,8 +59,8 @@ namespace Skylight
 
 		private void Reset()
 		{
-			this.musicVolume = 1.0f;
-			this.soundEffectVolume = 1.0f;
+			this.MusicVolume = 1.0f;
+			this.SoundEffectVolume = 1.0f;
 			this.Ranking.Reset();
 		}
 

@@ -11,7 +11,7 @@ namespace Skylight.Runtime {
         public Dictionary<string, List<Appearance>> Appearances { get; private set; }
 
         internal StageData() {
-            TotalLines = 1;
+            TotalLines = 2;
             LimitTime = 60;
             Appearances = new Dictionary<string, List<Appearance>>();
         }
@@ -37,8 +37,8 @@ namespace Skylight.Runtime {
             StageData data = new StageData();
             data.TotalLines = reader.ReadInt32();
             data.LimitTime = reader.ReadInt32();
-            // Values loaded from a file are raised to at least 2 lines and 10 seconds, while new
-            // instances start at 1 and 60, so a saved 1 line reloads as 2.
+            // Values loaded from a file are raised to at least 2 lines (the climb starts on step 1)
+            // and 10 seconds; new instances start at 2 and 60, so their values read back unchanged.
             if (data.TotalLines < 2) data.TotalLines = 2;
             if (data.LimitTime < 10) data.LimitTime = 10;
 

@@ -203,6 +203,35 @@ namespace Skylight.Tests
 			Assert.Equal(StageManager.MaxStages, pictures.Count);
 		}
 
+		[Fact]
+		public void TheStageFourOverlayIsTwistedByItsSpiralShader()
+		{
+			var background = (Background4)BackgroundFactory.Create(3);
+			background.LoadContent();
+			// Stripes in place of the flat placeholder, so a twist shows; the overlay at its full 0.6 alpha.
+			var device = fixture.Game.GraphicsDevice;
+			var stripes = new Texture2D(device, 1024, 1024);
+			stripes.SetData(Enumerable.Range(0, 1024 * 1024).Select(i => i % 1024 / 64 % 2 == 0 ? Color.White : Color.Black).ToArray());
+			GameFixture.Field<Texture2D[]>(background, "texBackgrounds")[1] = stripes;
+			var fields = typeof(Background4);
+			fields.GetField("bgAlpha", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(background, 0.6f);
+
+			// At spiral angle 0 the shader twists by 2.5 radians per unit from the centre; at π/10 not at all.
+			var pictures = new List<Color[]>();
+			foreach (var angle in new[] { 0f, MathHelper.Pi / 10 })
+			{
+				fields.GetField("spiralRotation", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(background, angle);
+				background.Draw(Frame);
+				var pixels = new Color[800 * 600];
+				device.GetBackBufferData(pixels);
+				pictures.Add(pixels);
+			}
+			background.UnloadContent();
+			stripes.Dispose();
+
+			Assert.NotEqual(pictures[0], pictures[1]);
+		}
+
 		private ContentManager ScreenContent(string screen)
 		{
 			return new ArchiveContentManager(fixture.Game.Services, GlobalContentManager.Archive) { RootDirectory = "Content/Screens/" + screen };

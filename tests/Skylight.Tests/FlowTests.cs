@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Skylight.Gameplay;
 using Skylight.Screens;
+using Skylight.UI;
 using Valnebex.Xna.Toolkit.Components;
 using Valnebex.Xna.Toolkit.Utilities;
 using Xunit;
@@ -152,6 +153,22 @@ namespace Skylight.Tests
 
 			fixture.Press(Keys.Escape);
 			BackToMenu();
+		}
+
+		[Fact]
+		public void AMenuButtonIsDrawnOverItsHitArea()
+		{
+			ToMenu();
+			var play = GameFixture.Field<UIButton[]>(Top, "buttons")[0];
+			typeof(SkylightGame).GetMethod("Draw", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(fixture.Game, new object[] { new GameTime() });
+			var pixels = new Color[800 * 600];
+			fixture.Game.GraphicsDevice.GetBackBufferData(pixels);
+
+			// At rest the button is drawn at its minimum scale, the size of its hit area.
+			var hit = play.Bounds;
+			Color button = pixels[hit.Center.Y * 800 + hit.Center.X];
+			Assert.Equal(new[] { button, button }, new[] { pixels[hit.Top * 800 + hit.Left], pixels[(hit.Bottom - 1) * 800 + hit.Right - 1] });
+			Assert.NotEqual(button, pixels[(hit.Bottom - 1) * 800 + hit.Right]);
 		}
 
 		[Fact]

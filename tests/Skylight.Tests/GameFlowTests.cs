@@ -185,6 +185,8 @@ namespace Skylight.Tests
 				ClearStage(gameplay);
 				fixture.Click(400, 300);
 				fixture.Click(400, 300);
+				if (round == 1)
+					fixture.Click(400, 300); // during the closing iris: not one more stage
 				Assert.True(fixture.StepUntil(() => !fixture.Screens.Any(s => s is StageResultScreen), 60));
 			}
 

@@ -482,8 +482,8 @@ namespace Valnebex.Xna.Toolkit.ParticleSystem
             }
 
             // At 10 per second and dt 0.016 this gives 0.16, so nothing is emitted until about the
-            // seventh frame.
-            float dtEmitPS = (EmissionsPerSecond * dt) + emissionResidue;
+            // seventh frame. A burst emits what its whole interval would (examples A to C).
+            float dtEmitPS = (EmissionsPerSecond * (emissionInterval > 0 ? emissionInterval : dt)) + emissionResidue;
 
             int howManyToEmit = (int)dtEmitPS;
             emissionResidue = dtEmitPS - howManyToEmit;

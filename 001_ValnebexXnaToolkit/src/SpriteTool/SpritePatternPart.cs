@@ -79,9 +79,9 @@ namespace Valnebex.Xna.Toolkit.SpriteTool
             // 0.5 under parent alpha 0.5 draws at 0.25.
             Vector4.Multiply(ref vector, ref parentColor, out vector);
 
-            // A flip flag set on the part masks the matching pattern flag. Only pattern flags that
-            // the part does not set reach the draw call.
-            spriteBatch.Draw(texture, result, Rectangle, new Color(vector), Rotation, Vector2.Zero, scale, effects & ~Effects, 0);
+            // The part's own flip combines with the pattern's: a flag set on one of them flips the
+            // part, set on both it cancels out.
+            spriteBatch.Draw(texture, result, Rectangle, new Color(vector), Rotation, Vector2.Zero, scale, effects ^ Effects, 0);
         }
     }
 }

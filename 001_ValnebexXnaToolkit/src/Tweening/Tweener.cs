@@ -186,6 +186,10 @@ namespace Valnebex.Xna.Toolkit.Tweening
             }
             else
             {
+                // A looping tween starts over from its start values once its time passes the
+                // duration.
+                if (IsLooping && duration > 0)
+                    currentTime %= duration;
                 GetCurrentValues(currentTime, ref currentPositions);
             }
 

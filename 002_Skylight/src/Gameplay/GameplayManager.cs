@@ -76,16 +76,16 @@ namespace Skylight.Gameplay
                                 Singleton<AudioPlayer>.Instance.Play(SoundEffect.HitBall);
                             }
                             // The second break mirrors the first across the row: column 15 - X, so
-                            // X = 0 pairs with 15 and X = 8 pairs with 7, covering a 16-wide row
+                            // X = 0 pairs with 15 and X = 7 pairs with 8, covering a 16-wide row
                             // from both edges inward.
                             if (field.BreakBlock(breakPt.Y, 15 - breakPt.X))
                             {
                                 Singleton<AudioPlayer>.Instance.Play(SoundEffect.HitBall);
                             }
 
-                            // After the X = 8 pass the row has been swept from both sides, so the
+                            // After the X = 7 pass the row has been swept from both sides, so the
                             // sweep moves up one line and restarts at the left edge.
-                            if (breakPt.X == 8)
+                            if (breakPt.X == 7)
                             {
                                 breakPt.X = 0;
                                 breakPt.Y--;

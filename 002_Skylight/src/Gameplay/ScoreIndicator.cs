@@ -104,12 +104,14 @@ namespace Skylight.Gameplay
 			}
 			else
 			{
-				// When the pool is empty the oldest active popup is restarted in place, so the
-				// list never grows past the pool size.
+				// When the pool is empty the oldest active popup is restarted and moved to the
+				// end as the newest, so the list never grows past the pool size.
 				if (indicators.Count > 0)
 				{
 					Indicator ind = indicators[0];
 					ind.Start(font, position, number, color);
+					indicators.RemoveAt(0);
+					indicators.Add(ind);
 				}
 			}
 		}

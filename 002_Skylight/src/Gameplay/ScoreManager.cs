@@ -166,6 +166,7 @@ namespace Skylight.Gameplay
 			stepCounter.Reset(1);
 			usedBlockCount = 0;
 			maxStepCombo = 0;
+			totalSteps = 0;
 
 			rankCountTable["SSS"] = 0;
 			rankCountTable["SS"] = 0;

@@ -33,8 +33,7 @@ namespace Skylight.Gameplay
 		public void StartOpen(float duration)
 		{
 			IsClosing = false;
-			// Opening ignores the duration argument and always takes 0.5 s.
-			peepholeTweener = new Tweener(50.0f, 0.05f, 0.5f, Exponential.EaseOut);
+			peepholeTweener = new Tweener(50.0f, 0.05f, duration, Exponential.EaseOut);
 			peepholeTweener.Rewind();
 		}
 

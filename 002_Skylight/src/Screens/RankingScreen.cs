@@ -48,7 +48,10 @@ namespace Skylight.Screens
 				if (opened)
 				{
 					state = State.Opened;
+					slidePosition = SlideDistance;
 				}
+				// A tab made by a newly opened ranking screen replaces the one of its difficulty.
+				tabs.RemoveAll(tab => tab.difficulty == difficulty);
 				tabs.Add(this);
 			}
 

@@ -80,8 +80,8 @@ namespace Skylight.Screens
             public void Start(float delay)
             {
                 // Guard so calling Start every frame from DrawResult does not restart the delay
-                // timer. StartNoDelay skips this guard on purpose, so a click can cut a pending
-                // delay to zero.
+                // timer. StartNoDelay passes over an egg whose delay is pending, so a click can cut
+                // it to zero.
                 if (isActive)
                     return;
 
@@ -91,6 +91,10 @@ namespace Skylight.Screens
 
             public void StartNoDelay()
             {
+                // An egg that has already hatched is left as it is.
+                if (isActive && !wait.IsRunning)
+                    return;
+
                 isActive = true;
                 wait.Start(0);
             }
@@ -233,10 +237,10 @@ namespace Skylight.Screens
         {
             base.HandleInput(gameTime);
 
-            if (Input.LeftButton == MouseButtonState.NewPressed)
+            if (Input.LeftButton == MouseButtonState.NewPressed && !exiting)
             {
                 // The first click skips the reveal. A later click leaves, but only after the
-                // congratulations banner has shrunk below 1.5.
+                // congratulations banner has shrunk below 1.5; once leaving, clicks do nothing.
                 if (bonusPresentTime <= 0 && congratulationScale < 1.5f)
                 {
                     // The closing iris runs in reverse, from 50 to 0.05 over 0.5 seconds. The

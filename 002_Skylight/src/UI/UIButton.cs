@@ -150,9 +150,9 @@ namespace Skylight.UI
         /// </summary>
         private void DrawButton()
         {
-            // The position adds the origin, so the sprite scales about the centre of the texture,
-            // measured from Location.
-            Vector2 position = new Vector2( Location.X + origin.X, Location.Y + origin.Y );
+            // The sprite scales about the centre of the texture, placed on the centre of the hit
+            // area, which ModifyBounds shrank around the texture centre.
+            Vector2 position = new Vector2( Bounds.Center.X, Bounds.Center.Y );
             float scale = currentScaleTweener.GetPositionByIndex( 0 );
 
             spriteBatch.Begin( SpriteSortMode.Deferred, BlendState.NonPremultiplied );

@@ -93,10 +93,10 @@ namespace Skylight.Gameplay.Backgrounds
             }
             sb.End();
 
-            sb.Begin( SpriteSortMode.Deferred, BlendState.Additive );
+            // Immediate sort mode with the effect, so the spiral shader applies to this sprite draw.
+            sb.Begin( SpriteSortMode.Immediate, BlendState.Additive, null, null, null, effect );
             effect.Parameters["RasterScale"].SetValue( rasterScale );
             effect.Parameters["RasterOffsetY"].SetValue( rasterOffsetY );
-            // The effect is not passed to this Deferred batch: XNA 3.1 SpriteBatch replaced it at End.
             effect.Parameters["RadianScale"].SetValue( (float)Math.Cos( spiralRotation * 5.0f ) * 2.5f );
 
             Color color = changedColor ? hsv.HsvToColor( bgAlpha ) : new Color( 0.8f, 0.8f, 0.8f, bgAlpha );

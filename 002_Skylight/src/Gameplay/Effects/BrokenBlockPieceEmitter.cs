@@ -45,7 +45,7 @@ namespace Skylight.Gameplay.Effects
             emitter.Modifiers.Add(new RandomColorModifier(0.8f));
             emitter.EmissionsPerSecond = 20;
             emitter.MinEmissionRadius = 4;
-            emitter.MinEmissionRadius = 10;
+            emitter.MaxEmissionRadius = 10;
             emitter.Force = new Vector2(0, 50);
             EmissionParameters ep = emitter.EmissionParameters;
             ep.MinLifetime = 0.5f;
@@ -55,7 +55,7 @@ namespace Skylight.Gameplay.Effects
             ep.DirectionAngle = 0f;
             ep.SpreadAngle = MathHelper.TwoPi;
             ep.RotationStart = 0f;
-            ep.RotationStart = MathHelper.Pi;
+            ep.RotationEnd = MathHelper.Pi;
             ep.RotationVariation = 0.5f;
             ep.ScaleStart = 1.5f;
             ep.ScaleEnd = 0.5f;

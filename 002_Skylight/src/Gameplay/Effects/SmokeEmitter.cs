@@ -36,7 +36,7 @@ namespace Skylight.Gameplay.Effects
             ep.DirectionAngle = 0f;
             ep.SpreadAngle = MathHelper.Pi;
             ep.RotationStart = 0f;
-            ep.RotationStart = MathHelper.Pi;
+            ep.RotationEnd = MathHelper.Pi;
             ep.RotationVariation = 0.5f;
             ep.ScaleStart = 0.2f;
             ep.ScaleEnd = 1f;
