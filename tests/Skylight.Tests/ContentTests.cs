@@ -206,6 +206,7 @@ namespace Skylight.Tests
 		[Fact]
 		public void TheStageFourOverlayIsTwistedByItsSpiralShader()
 		{
+			fixture.Step(); // a first frame, so the window has its full size
 			var background = (Background4)BackgroundFactory.Create(3);
 			background.LoadContent();
 			// Stripes in place of the flat placeholder, so a twist shows; the overlay at its full 0.6 alpha.
