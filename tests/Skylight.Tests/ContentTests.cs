@@ -214,14 +214,14 @@ namespace Skylight.Tests
 			var stripes = new Texture2D(device, 1024, 1024);
 			stripes.SetData(Enumerable.Range(0, 1024 * 1024).Select(i => i % 1024 / 64 % 2 == 0 ? Color.White : Color.Black).ToArray());
 			GameFixture.Field<Texture2D[]>(background, "texBackgrounds")[1] = stripes;
-			var fields = typeof(Background4);
-			fields.GetField("bgAlpha", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(background, 0.6f);
+			typeof(Background4).GetField("bgAlpha", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(background, 0.6f);
+			var spiralRotation = typeof(Background4).GetField("spiralRotation", BindingFlags.NonPublic | BindingFlags.Instance);
 
 			// At spiral angle 0 the shader twists by 2.5 radians per unit from the centre; at π/10 not at all.
 			var pictures = new List<Color[]>();
 			foreach (var angle in new[] { 0f, MathHelper.Pi / 10 })
 			{
-				fields.GetField("spiralRotation", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(background, angle);
+				spiralRotation.SetValue(background, angle);
 				background.Draw(Frame);
 				var pixels = new Color[800 * 600];
 				device.GetBackBufferData(pixels);

@@ -66,6 +66,15 @@ namespace Skylight.Tests
 			fixture.Step(70);
 		}
 
+		/// <summary>Draws the screens as the game loop does and reads back the 800x600 picture.</summary>
+		private Color[] DrawnPixels()
+		{
+			typeof(SkylightGame).GetMethod("Draw", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(fixture.Game, new object[] { new GameTime() });
+			var pixels = new Color[800 * 600];
+			fixture.Game.GraphicsDevice.GetBackBufferData(pixels);
+			return pixels;
+		}
+
 		/// <summary>Runs the code, then puts back the save file as it was.</summary>
 		private void KeepingTheSaveFile(Action action)
 		{
@@ -160,9 +169,7 @@ namespace Skylight.Tests
 		{
 			ToMenu();
 			var play = GameFixture.Field<UIButton[]>(Top, "buttons")[0];
-			typeof(SkylightGame).GetMethod("Draw", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(fixture.Game, new object[] { new GameTime() });
-			var pixels = new Color[800 * 600];
-			fixture.Game.GraphicsDevice.GetBackBufferData(pixels);
+			var pixels = DrawnPixels();
 
 			// At rest the button is drawn at its minimum scale, the size of its hit area.
 			var hit = play.Bounds;
@@ -227,9 +234,7 @@ namespace Skylight.Tests
 
 			// The 128x32 mark sits 8 px in from the bottom-right corner, over the title picture.
 			Assert.True(fixture.Game.IsTrial);
-			typeof(SkylightGame).GetMethod("Draw", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(fixture.Game, new object[] { new GameTime() });
-			var pixels = new Color[800 * 600];
-			fixture.Game.GraphicsDevice.GetBackBufferData(pixels);
+			var pixels = DrawnPixels();
 			Color title = pixels[550 * 800 + 700], mark = pixels[575 * 800 + 700], margin = pixels[575 * 800 + 796];
 			Assert.Equal(title, margin);
 			Assert.NotEqual(title, mark);

@@ -119,6 +119,7 @@ namespace Skylight.Tests
 			Assert.Throws<KeyNotFoundException>(() => manager.ChangeState("C"));
 		}
 	}
+
 	[Collection("Game")]
 	public class SpriteDrawTests
 	{
