@@ -40,14 +40,14 @@ namespace Valnebex.Xna.Toolkit.Components
                 // Scans only before the first capture, so numbering continues after the highest
                 // number already in the folder.
                 if (captureCount == 0)
-                    captureCount = this.CountExistFiles();
+                    captureCount = this.GetNextCaptureNumber();
 
-                var resolveTex = new Texture2D(GraphicsDevice, GraphicsDevice.PresentationParameters.BackBufferWidth, GraphicsDevice.PresentationParameters.BackBufferHeight, false, SurfaceFormat.Color);
+                var captureTexture = new Texture2D(GraphicsDevice, GraphicsDevice.PresentationParameters.BackBufferWidth, GraphicsDevice.PresentationParameters.BackBufferHeight, false, SurfaceFormat.Color);
                 try
                 {
-                    var backBuffer = new Color[resolveTex.Width * resolveTex.Height];
+                    var backBuffer = new Color[captureTexture.Width * captureTexture.Height];
                     GraphicsDevice.GetBackBufferData(backBuffer);
-                    resolveTex.SetData(backBuffer);
+                    captureTexture.SetData(backBuffer);
 
                     // "0000" pads to four digits, e.g. 12 gives SC-0012.png; from 10000 on the
                     // number just grows longer.
@@ -56,48 +56,48 @@ namespace Valnebex.Xna.Toolkit.Components
 
                     if (ImageFileFormat == ImageFileFormat.Bmp)
                     {
-                        Save(resolveTex, fileName, this.ImageFileFormat);
+                        Save(captureTexture, fileName, this.ImageFileFormat);
                     }
                     else
                     {
-                        var colors = new Color[resolveTex.Width * resolveTex.Height];
-                        resolveTex.GetData<Color>(colors);
+                        var colors = new Color[captureTexture.Width * captureTexture.Height];
+                        captureTexture.GetData<Color>(colors);
                         // Alpha is forced to 255 so the back buffer's alpha does not make the
                         // saved picture partly transparent; the BMP branch skips this.
                         for (var i = 0; i < colors.Length; ++i)
                             colors[i].A = 0xFF;
-                        resolveTex.SetData<Color>( colors );
-                        Save(resolveTex, fileName, this.ImageFileFormat);
+                        captureTexture.SetData<Color>( colors );
+                        Save(captureTexture, fileName, this.ImageFileFormat);
                     }
                 }
                 finally
                 {
                     // Released even when resolving or saving throws.
-                    if (null != resolveTex) resolveTex.Dispose();
+                    if (null != captureTexture) captureTexture.Dispose();
                 }
 
             }
         }
 
-        private int CountExistFiles()
+        private int GetNextCaptureNumber()
         {
             var files = System.IO.Directory.GetFiles( System.IO.Directory.GetCurrentDirectory(), FileNamePrefix + "*.*", System.IO.SearchOption.TopDirectoryOnly );
-            var maxProicturenum = -1;
+            var maxPictureNumber = -1;
             foreach ( var file in files )
             {
                 // The pattern matches any extension; names whose remainder is not an integer are
                 // skipped.
-                var num = System.IO.Path.GetFileNameWithoutExtension( file ).Substring( FileNamePrefix.Length );
-                int intVal;
-                if ( int.TryParse( num, out intVal ) )
+                var numberText = System.IO.Path.GetFileNameWithoutExtension( file ).Substring( FileNamePrefix.Length );
+                int number;
+                if ( int.TryParse( numberText, out number ) )
                 {
-                    if ( maxProicturenum < intVal )
-                        maxProicturenum = intVal;
+                    if ( maxPictureNumber < number )
+                        maxPictureNumber = number;
                 }
             }
             // Highest number plus one, e.g. SC-0003.png and SC-0007.png give 8; no matching file
             // gives 0.
-            return maxProicturenum + 1;
+            return maxPictureNumber + 1;
         }
 
         // MonoGame writes PNG and JPEG only; every other format is saved as PNG data.

@@ -523,13 +523,10 @@ namespace Valnebex.Xna.Toolkit.ParticleSystem
         /// </summary>
         protected virtual void InitializeParticle(ref Particle p)
         {
-            // Copies the field into a local of the same name.
-            EmissionParameters parameters = this.parameters;
-
             // direction
-            Vector2 newPOffset;
-            Vector2 newPOrientation;
-            GenerateParticleOffsetAndOrientation(out newPOffset, out newPOrientation);
+            Vector2 offset;
+            Vector2 orientation;
+            GenerateParticleOffsetAndOrientation(out offset, out orientation);
 
             float lifetime = (float)random.RandomBetween(parameters.MinLifetime, parameters.MaxLifetime);
 
@@ -543,21 +540,21 @@ namespace Valnebex.Xna.Toolkit.ParticleSystem
             // a continuous trail.
             p.Position.Y = prevPosition.Y + (Position.Y - prevPosition.Y) * (float)random.NextDouble();
 
-            p.Position.X += newPOffset.X;
-            p.Position.Y += newPOffset.Y;
+            p.Position.X += offset.X;
+            p.Position.Y += offset.Y;
 
             // Any direction on the full circle, at a radius from the emission ring.
             Vector2 radial = VectorHelper.CreateFromAngle((float)random.RandomBetween(-Math.PI, Math.PI));
-            float nextRadius = (float)random.RandomBetween(minEmissionRadius, maxEmissionRadius);
+            float radius = (float)random.RandomBetween(minEmissionRadius, maxEmissionRadius);
 
-            p.Position.X += radial.X * nextRadius;
-            p.Position.Y += radial.Y * nextRadius;
+            p.Position.X += radial.X * radius;
+            p.Position.Y += radial.Y * radius;
 
             // velocity
 
             float speed = (float)random.RandomBetween(parameters.MinInitialSpeed, parameters.MaxInitialSpeed);
-            p.Velocity.X = newPOrientation.X * speed;
-            p.Velocity.Y = newPOrientation.Y * speed;
+            p.Velocity.X = orientation.X * speed;
+            p.Velocity.Y = orientation.Y * speed;
 
             // acceleration            
 
@@ -627,9 +624,9 @@ namespace Valnebex.Xna.Toolkit.ParticleSystem
             radial.Y *= p.RadialAcceleration;
 
             // Rotates the unit radial by 90 degrees to get the tangent used for spiral motion.
-            float newX = tangential.X;
+            float x = tangential.X;
             tangential.X = -tangential.Y;
-            tangential.Y = newX;
+            tangential.Y = x;
             
             tangential.X *= p.SpiralAcceleration;
             tangential.Y *= p.SpiralAcceleration;

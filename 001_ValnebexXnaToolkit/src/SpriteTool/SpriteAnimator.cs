@@ -12,7 +12,7 @@ namespace Valnebex.Xna.Toolkit.SpriteTool
 
         int currentFrameIndex;
         SpriteFrame currentFrame;
-        float interval;
+        float frameElapsed;
         bool isPlaying;
         bool isLooping;
 
@@ -64,14 +64,14 @@ namespace Valnebex.Xna.Toolkit.SpriteTool
                 {
                     // Elapsed time accumulates until one frame period passes; at 30 fps that is
                     // about 0.033 s, so several short updates add up before the index advances.
-                    interval += (float)gameTime.ElapsedGameTime.TotalSeconds;
-                    if (interval >= 1.0f / (float)data.Fps)
+                    frameElapsed += (float)gameTime.ElapsedGameTime.TotalSeconds;
+                    if (frameElapsed >= 1.0f / (float)data.Fps)
                     {
                         //次のフレームへ
                         currentFrameIndex++;
                         // The leftover beyond one frame period is dropped, so a slow update
                         // advances at most one frame and never skips ahead.
-                        interval = 0;
+                        frameElapsed = 0;
 
                         //ループ中にループ先指定を逃したらリセット
                         if(this.IsLooping==true && currentFrameIndex>=currentSequence.Duration){

@@ -70,8 +70,8 @@ namespace Valnebex.Xna.Toolkit.SpriteTool
             var data = new SpriteData();
 
             // read texture
-            string texture = Path.Combine(rootDirectory, input.ReadString());
-            data.texture = input.ContentManager.Load<Texture2D>(texture);
+            string textureAsset = Path.Combine(rootDirectory, input.ReadString());
+            data.texture = input.ContentManager.Load<Texture2D>(textureAsset);
 
             // read fps
             data.fps = input.ReadInt32();

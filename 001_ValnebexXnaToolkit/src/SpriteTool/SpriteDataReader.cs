@@ -8,8 +8,7 @@ namespace Valnebex.Xna.Toolkit.SpriteTool
         protected override SpriteData Read(ContentReader input, SpriteData existingInstance)
         {
             // Only the folder of the asset is kept, for resolving the texture path.
-            string assetFileName = Path.GetDirectoryName(input.AssetName);
-            return SpriteData.Read(input, assetFileName);
+            return SpriteData.Read(input, Path.GetDirectoryName(input.AssetName));
         }
     }
 }

@@ -26,7 +26,7 @@ namespace Valnebex.Xna.Toolkit.SpriteTool
         }
 
         /// <summary>
-        /// Gets the duration of the sequence, in milliseconds.
+        /// Gets the duration of the sequence, in frames.
         /// </summary>
         public int Duration
         {

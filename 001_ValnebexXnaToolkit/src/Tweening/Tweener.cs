@@ -22,7 +22,7 @@ namespace Valnebex.Xna.Toolkit.Tweening
         /// When set, time is read as duration minus time, so values run from end toward start
         /// without swapping the arrays.
         /// </summary>
-        private bool invertValues;
+        private bool isReversed;
 
         public float Duration
         {
@@ -77,7 +77,7 @@ namespace Valnebex.Xna.Toolkit.Tweening
 
         public bool IsReversed
         {
-            get { return invertValues; }
+            get { return isReversed; }
         }
 
         public bool IsCompleted
@@ -248,7 +248,7 @@ namespace Valnebex.Xna.Toolkit.Tweening
         /// </summary>
         public void Reverse()
         {
-            invertValues = !invertValues;
+            isReversed = !isReversed;
         }
 
         protected virtual void OnTweenStart(TweenEventArgs e)
@@ -276,7 +276,7 @@ namespace Valnebex.Xna.Toolkit.Tweening
                 return;
             }
 
-            if (invertValues)
+            if (isReversed)
             {
                 time = duration - time;
             }

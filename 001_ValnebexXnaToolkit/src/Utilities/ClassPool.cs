@@ -111,20 +111,20 @@ namespace Valnebex.Xna.Toolkit.Utilities
 
             // Looked up once and reused for every object; null when T has no public parameterless
             // constructor.
-            ConstructorInfo partyConstructor = typeof(T).GetConstructor(Type.EmptyTypes);
+            ConstructorInfo parameterlessConstructor = typeof(T).GetConstructor(Type.EmptyTypes);
 
             for (int i = 0; i < capacity; i++)
             {
                 // All objects, including the placeholder, are created up front so that Get never
                 // allocates; capacity 100 creates 101 objects.
-                T item = CreateObject(partyConstructor, objectCreator);
+                T item = CreateObject(parameterlessConstructor, objectCreator);
                 this.pool[i] = item;
                 this.available.Enqueue(item);
             }
             
             // Created after the pool loop so a failing creator throws before the placeholder
             // exists; it is never enqueued.
-            this.dummy = CreateObject(partyConstructor, objectCreator);
+            this.dummy = CreateObject(parameterlessConstructor, objectCreator);
         }
 
         #endregion

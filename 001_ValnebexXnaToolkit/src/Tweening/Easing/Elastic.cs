@@ -51,11 +51,11 @@ namespace Valnebex.Xna.Toolkit.Tweening.Easing
             {
                 // Only reached when a is nonzero and at least |c|, so c / a stays within -1..1 and
                 // Asin is defined.
-                s = (float)(((float)p / (2 * Math.PI)) * Math.Asin(c / a));
+                s = (float)((p / (2 * Math.PI)) * Math.Asin(c / a));
             }
 
             // t is moved to -1..0, so the factor 2^(10t) grows from about 0.001 to 1 at the end.
-            return -((float)(a * Math.Pow(2, (float)(10 * (t -= 1))) * Math.Sin((t * d - s) * (2 * Math.PI) / p))) + b;
+            return -((float)(a * Math.Pow(2, 10 * (t -= 1)) * Math.Sin((t * d - s) * (2 * Math.PI) / p))) + b;
         }
 
         public static float EaseOut(float t, float b, float c, float d, params float[] amplitudeAndPeriod)
@@ -90,7 +90,7 @@ namespace Valnebex.Xna.Toolkit.Tweening.Easing
             }
             else
             {
-                s = (float)((float)p / (2 * Math.PI) * Math.Asin(c / a));
+                s = (float)(p / (2 * Math.PI) * Math.Asin(c / a));
             }    
 
             // The factor 2^(-10t) shrinks the wobble around b + c from full amplitude to about
@@ -132,7 +132,7 @@ namespace Valnebex.Xna.Toolkit.Tweening.Easing
             }
             else
             {
-                s = (float)((float)p / (2 * Math.PI) * Math.Asin(c / a));
+                s = (float)(p / (2 * Math.PI) * Math.Asin(c / a));
             }
 
             // Each half carries half the amplitude; the second half oscillates around b + c.
