@@ -44,16 +44,16 @@ namespace Skylight
             SpriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
         }
 
-        public void Begin(BlendState blendMode)
+        public void Begin(BlendState blendState)
         {
-            SpriteBatch.Begin(SpriteSortMode.Deferred, blendMode);
+            SpriteBatch.Begin(SpriteSortMode.Deferred, blendState);
         }
 
-        public void Begin(BlendState blendMode, SpriteSortMode sortMode)
+        public void Begin(BlendState blendState, SpriteSortMode sortMode)
         {
             // SpriteBatch does not restore device state after End, so later
             // drawing must set its own states.
-            SpriteBatch.Begin(sortMode, blendMode);
+            SpriteBatch.Begin(sortMode, blendState);
         }
 
         public void End()

@@ -71,7 +71,6 @@ namespace Skylight
 		{
 			try
 			{
-				string path = this.FileName;
 				// The profile is serialized into memory first so the whole buffer can be scrambled
 				// before it is written. The layout is two floats followed by the ranking.
 				using (var writer = new BinaryWriter(new MemoryStream()))
@@ -79,7 +78,7 @@ namespace Skylight
 					writer.Write(this.MusicVolume);
 					writer.Write(this.SoundEffectVolume);
 					this.Ranking.Write(writer);
-					File.WriteAllBytes(path, Encrypt(((MemoryStream)writer.BaseStream).ToArray()));
+					File.WriteAllBytes(this.FileName, Encrypt(((MemoryStream)writer.BaseStream).ToArray()));
 				}
 
 				return true;
@@ -142,9 +141,9 @@ namespace Skylight
 		{
 			// The last byte is the checksum and is excluded here. An empty file makes this array
 			// size negative and throws.
-			char[] cols = new char[input.Length - 1];
-			for (int i = 0; i < cols.Length; i++) cols[i] = (char)(input[i] ^ 0xA8);
-			string str = new string(cols);
+			char[] chars = new char[input.Length - 1];
+			for (int i = 0; i < chars.Length; i++) chars[i] = (char)(input[i] ^ 0xA8);
+			string str = new string(chars);
 			byte[] data = Convert.FromBase64String(str);
 
 			byte checksum = Checksum(data);

@@ -81,11 +81,11 @@ namespace Skylight
 			{
 				// Each initial entry is "name,rank,score"; the content must have at least ten
 				// lines.
-				string[] d = initialRanking[i].Split(',');
+				string[] fields = initialRanking[i].Split(',');
 				ScoreData data = ranking[difficulty][i];
-				data.Name = d[0].Trim();
-				data.Rank = d[1].Trim();
-				data.Score = int.Parse(d[2].Trim());
+				data.Name = fields[0].Trim();
+				data.Rank = fields[1].Trim();
+				data.Score = int.Parse(fields[2].Trim());
 			}
 		}
 

@@ -253,15 +253,15 @@ namespace Skylight
         /// </summary>
         /// <param name="command">コマンドの名前。</param>
         /// <param name="description">コマンドの説明。</param>
-        /// <param name="callbak">このコマンドが実行されたときに呼ばれるメソッド。</param>
+        /// <param name="callback">このコマンドが実行されたときに呼ばれるメソッド。</param>
         [Conditional( "DEBUG_CONSOLE" )]
-        public void RegisterDebugCommand( string command, string description, DebugCommandExecute callbak )
+        public void RegisterDebugCommand( string command, string description, DebugCommandExecute callback )
         {
             IDebugCommandHost host = Services.GetService( typeof( IDebugCommandHost ) ) as IDebugCommandHost;
             
             if ( host != null )
             {
-                host.RegisterCommand( command, description, callbak );
+                host.RegisterCommand( command, description, callback );
             }
         }
 

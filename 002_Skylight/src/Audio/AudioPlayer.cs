@@ -29,9 +29,9 @@ namespace Skylight.Audio
             {
                 soundToCueNameDic.Add(se, se.ToString());
             }
-            foreach (Music p in EnumHelper.GetValues<Music>())
+            foreach (Music music in EnumHelper.GetValues<Music>())
             {
-                musicToCueNameDic.Add(p, p.ToString());
+                musicToCueNameDic.Add(music, music.ToString());
             }
         }
 

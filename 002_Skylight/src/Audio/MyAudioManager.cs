@@ -78,7 +78,6 @@ namespace Skylight.Audio
         [System.Diagnostics.Conditional("DEBUG_CONSOLE")]
         void RegisterDebugCommands()
         {
-            var game = Game;
         }
         #endregion
     }

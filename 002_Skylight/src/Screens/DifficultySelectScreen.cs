@@ -246,8 +246,6 @@ namespace Skylight.Screens
 		{
             float alpha = base.TransitionAlpha;
 
-            Viewport viewport = GraphicsDevice.Viewport;
-
 			// Darkens the screen below to half strength once the transition is done.
 			ScreenManager.FadeBackBuffer(Color.Black, alpha * 0.5f);
 

@@ -179,14 +179,12 @@ namespace Skylight.Screens
 
         private void AddCharPanelButton(char character, int x, int y)
         {
-            Texture2D backTexture = texPanel;
-
             UIButton charPanel
                 = new CharPanel(character);
             charPanel.Location =
             new Point(
             x,
-            y - backTexture.Height);
+            y - texPanel.Height);
             charPanel.ClickSound = SoundEffect.Type;
             charPanel.Click += delegate(object sender, UIClickEventArgs e)
             {
@@ -239,11 +237,11 @@ namespace Skylight.Screens
             Vector2 cursor = origin;
             // draw entering text panel.
             this.ScreenManager.FillRectangle(
-                new Rectangle((int)origin.X - 2, (int)origin.Y - 6, CharSize * 10 + 4, 42),
+                new Rectangle((int)origin.X - 2, (int)origin.Y - 6, CharSize * MaxNameLength + 4, 42),
                 new Color(64, 64, 64, 255));
             // The cursor stays on the 10th box once the name is full, since indices run from 0 to
             // 9.
-            cursor.X += Math.Min(9, this.entryName.Length) * CharSize;
+            cursor.X += Math.Min(MaxNameLength - 1, this.entryName.Length) * CharSize;
 
             // draw cursor moving back and forth.
             float sin = (float)Math.Sin(gameTime.TotalGameTime.TotalSeconds * 10f) * 0.5f + 0.5f;

@@ -181,15 +181,13 @@ namespace Skylight.Screens
 			// still being dragged.
 			musicVolGauge.ValueChanged += (sender, e) => 
 			{
-				var volume = ((UIGauge)sender).Value; 
-				profile.MusicVolume = volume;
+				profile.MusicVolume = ((UIGauge)sender).Value;
 				Singleton<AudioPlayer>.Instance.SetMusicVolume(profile.MusicVolume);
 			};
 
 			seVolGauge.ValueChanged += (sender, e) =>
 			{
-				var volume = ((UIGauge)sender).Value;
-				profile.SoundEffectVolume = volume;
+				profile.SoundEffectVolume = ((UIGauge)sender).Value;
 				Singleton<AudioPlayer>.Instance.SetSoundEffectVolume(profile.SoundEffectVolume);
 			};
 

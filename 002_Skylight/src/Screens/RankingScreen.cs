@@ -264,13 +264,13 @@ namespace Skylight.Screens
 			var difficulty = DifficultyTab.CurrentDifficulty;
 			var ranking = SkylightGame.Instance.GameProfile.Ranking;
 
-			for (int i = 0; i < 10; i++)
+			for (int i = 0; i < RankingData.MaxRecords; i++)
 			{
 				//各データの取得
 				string name;
 				int score;
-				string clearRate;
-				ranking.GetScoreData(difficulty, i, out name, out score, out clearRate);
+				string rank;
+				ranking.GetScoreData(difficulty, i, out name, out score, out rank);
 				// Empty places in the top ten are skipped, leaving a gap at that row.
 				if (string.IsNullOrEmpty(name))
 				{
@@ -296,12 +296,12 @@ namespace Skylight.Screens
 				// Scores are right-aligned to eight characters and drawn with fixed pitch so their
 				// digits line up across rows.
 				sb.DrawFixedPitchString(font, string.Format("{0,8}", score), new Vector2(410 + (int)slidePosition, 150 + 34 * i), color, '9', 0.8f);
-				// Clear rates starting with 'N' are shown as dashes.
-				if (clearRate[0] == 'N')
+				// Ranks starting with 'N' are shown as dashes.
+				if (rank[0] == 'N')
 				{
-					clearRate = "----";
+					rank = "----";
 				}
-				sb.DrawString(font, string.Format("{0,3}", clearRate), new Vector2(640 + slidePosition, 150 + 34 * i), color, 0f, Vector2.Zero, 0.8f, SpriteEffects.None, 0f);
+				sb.DrawString(font, string.Format("{0,3}", rank), new Vector2(640 + slidePosition, 150 + 34 * i), color, 0f, Vector2.Zero, 0.8f, SpriteEffects.None, 0f);
 			}
 		}
 	}

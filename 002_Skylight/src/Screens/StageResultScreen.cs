@@ -59,7 +59,7 @@ namespace Skylight.Screens
         class Egg
         {
             public const float DefaultScale = 2f;
-            public bool isActive { get; private set; }
+            public bool IsActive { get; private set; }
             Vector2 position;
             Vector2 scale = new Vector2(DefaultScale, DefaultScale);
             Color color = Color.White;
@@ -69,9 +69,8 @@ namespace Skylight.Screens
 
             public Egg(Vector2 position)
             {
-                var ac = ActorClass.Egg;
                 this.position = position;
-                animator = new SpriteAnimator(Singleton<ActorSpriteDatabase>.Instance[ac]);
+                animator = new SpriteAnimator(Singleton<ActorSpriteDatabase>.Instance[ActorClass.Egg]);
                 animator.SetSequence("Anim");
                 animator.Rewind();
                 animator.IsLooping = true;
@@ -82,26 +81,26 @@ namespace Skylight.Screens
                 // Guard so calling Start every frame from DrawResult does not restart the delay
                 // timer. StartNoDelay passes over an egg whose delay is pending, so a click can cut
                 // it to zero.
-                if (isActive)
+                if (IsActive)
                     return;
 
-                isActive = true;
+                IsActive = true;
                 wait.Start(delay);
             }
 
             public void StartNoDelay()
             {
                 // An egg that has already hatched is left as it is.
-                if (isActive && !wait.IsRunning)
+                if (IsActive && !wait.IsRunning)
                     return;
 
-                isActive = true;
+                IsActive = true;
                 wait.Start(0);
             }
 
             public void Update(GameTime gameTime)
             {
-                if (isActive)
+                if (IsActive)
                 {
                     // The finished callback plays the egg and one-up sounds once, when the delay
                     // runs out.
@@ -125,7 +124,7 @@ namespace Skylight.Screens
 
             public void Draw(SpriteBatch spriteBatch)
             {
-                if (isActive && !wait.IsRunning)
+                if (IsActive && !wait.IsRunning)
                 {
                     DrawSpriteFrame(spriteBatch);
                 }
@@ -207,8 +206,8 @@ namespace Skylight.Screens
                 eggs.Add(new Egg(new Vector2(100 + i * 40, 510)));
 
             // Final round check: round 99, stage 6.
-            isAllClear = gameplayManager.Round == 99 &&
-                gameplayManager.stageManager.CurrentStageNo == 6;
+            isAllClear = gameplayManager.Round == GameplayManager.MaxRounds &&
+                gameplayManager.stageManager.CurrentStageNo == StageManager.MaxStages - 1;
             if (isAllClear)
             {
                 congratulationScale = 10f;
@@ -222,14 +221,14 @@ namespace Skylight.Screens
             base.LoadContent();
 
             Content.RootDirectory = "Content/Screens/StageResultScreen";
-            ContentManager ofc = GlobalContentManager.GetContentManager("Gameplay");
+            ContentManager gameplayContent = GlobalContentManager.GetContentManager("Gameplay");
 
             texResult = Content.Load<Texture2D>("Result");
-            texStarPeephole = ofc.Load<Texture2D>("StarPeephole");
-            font = ofc.Load<SpriteFont>("ScoreBoard/ScoreDigit");
+            texStarPeephole = gameplayContent.Load<Texture2D>("StarPeephole");
+            font = gameplayContent.Load<SpriteFont>("ScoreBoard/ScoreDigit");
             // The rank texture name comes from the rank string, so rank must be set before
             // LoadContent runs.
-            texRank = ofc.Load<Texture2D>("Ranks/" + rank);
+            texRank = gameplayContent.Load<Texture2D>("Ranks/" + rank);
             texCongratulations = Content.Load<Texture2D>("Congratulations");
         }
 
@@ -283,7 +282,7 @@ namespace Skylight.Screens
                 congratulationRotation *= 0.95f;
                 if (congratulationRotation < 0.00001f)
                     congratulationRotation = 0;
-                congratulationsBlurTweener.Update((float)gameTime.ElapsedGameTime.TotalSeconds);
+                congratulationsBlurTweener.Update(dt);
             }
 
             foreach (Egg egg in eggs)
@@ -319,7 +318,7 @@ namespace Skylight.Screens
                 float lum = (float)Math.Sin(gameTime.TotalGameTime.TotalSeconds * 5) * 0.5f + 0.5f;
                 sb.Begin(SpriteSortMode.Deferred, BlendState.Additive);
                 sb.Draw(texCongratulations, pos, null,
-                    new Color(1, 1, 1, (float)lum * 0.5f), congratulationRotation,
+                    new Color(1, 1, 1, lum * 0.5f), congratulationRotation,
                     texOrigin, congratulationScale + lum * 0.1f, SpriteEffects.None, 0);
                 sb.End();
             }
@@ -409,8 +408,8 @@ namespace Skylight.Screens
             // what makes a larger source rectangle produce a smaller visible hole.
             sb.GraphicsDevice.SamplerStates[0] = new SamplerState { AddressU = TextureAddressMode.Border, AddressV = TextureAddressMode.Border, BorderColor = Color.Black };
 
-            int w = 800;
-            int h = 600;
+            int w = SkylightGame.ScreenWidth;
+            int h = SkylightGame.ScreenHeight;
 
             // The source rectangle is the 800x600 screen scaled by factor and centred on the
             // texture. For example, factor 50 maps a 40000-wide area, so the star covers almost

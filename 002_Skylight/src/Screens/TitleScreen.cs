@@ -365,13 +365,13 @@ namespace Skylight.Screens
 			buttons = new UIButton[buttonEnums.Length];
 			for (int i = 0; i < buttonEnums.Length; i++)
 			{
-				var enums = buttonEnums[i];
+				var menuButton = buttonEnums[i];
 
-				string c = "MenuButtons/" + enums + "Button";
-				Texture2D t = Content.Load<Texture2D>(c);
+				string assetName = "MenuButtons/" + menuButton + "Button";
+				Texture2D texture = Content.Load<Texture2D>(assetName);
 				var button = new UIButton(
-					enums.ToString(),
-					t,
+					menuButton.ToString(),
+					texture,
 					Color.White);
 				button.Location = new Point(
 					buttonPositions[i].X,
@@ -381,7 +381,7 @@ namespace Skylight.Screens
 
 			buttons[0].Click += MenuButtonPlay_Click;
 
-			buttons[1].Click += MenuButtonScore_Click;
+			buttons[1].Click += MenuButtonRanking_Click;
 
 			buttons[2].Click += MenuButtonOptions_Click;
 
@@ -401,11 +401,11 @@ namespace Skylight.Screens
 		private void ChangeScreen(string nextScreen)
 		{
 			// Overwrite next screen name
-			var tsc = (ScreenChangeState)state.States["ScreenChange"];
-			tsc.NextScreen = nextScreen;
+			var screenChangeState = (ScreenChangeState)state.States["ScreenChange"];
+			screenChangeState.NextScreen = nextScreen;
 			// NextScreen must be set before ChangeState, because Enter and the first Update read
 			// it.
-			state.ChangeState(tsc);
+			state.ChangeState(screenChangeState);
 		}
 
 		void MenuButtonPlay_Click(object sender, UIClickEventArgs e)
@@ -419,7 +419,7 @@ namespace Skylight.Screens
 			}
 		}
 
-		void MenuButtonScore_Click(object sender, UIClickEventArgs e)
+		void MenuButtonRanking_Click(object sender, UIClickEventArgs e)
 		{
 			if (e.LeftButton == true)
 			{

@@ -133,13 +133,13 @@ namespace Skylight.Screens
 			{
 				// Oscillates between 0 and 1 at 10 rad/s, so the badge alpha pulses between 0.5
 				// and 1.
-				float timer = ((float)Math.Sin(gameTime.TotalGameTime.TotalSeconds * 10) * 0.5f) + 0.5f;
-				var colour = new Color(1f, 1f, 1f, 0.5f + timer * 0.5f);
+				float pulse = ((float)Math.Sin(gameTime.TotalGameTime.TotalSeconds * 10) * 0.5f) + 0.5f;
+				var colour = new Color(1f, 1f, 1f, 0.5f + pulse * 0.5f);
 				if (rankinType == RankinType.NewRecord)
 				{
 					sb.Draw(texNewRecord,
 						new Vector2(
-							(800 - texNewRecord.Width) / 2,
+							(SkylightGame.ScreenWidth - texNewRecord.Width) / 2,
 							400),
 						colour);
 				}
@@ -147,7 +147,7 @@ namespace Skylight.Screens
 				{
 					sb.Draw(texRankin,
 						new Vector2(
-							(800 - texRankin.Width) / 2,
+							(SkylightGame.ScreenWidth - texRankin.Width) / 2,
 							400),
 						colour);
 				}

@@ -147,17 +147,17 @@ namespace Skylight.UI
                     // once.
                     that.OnOver( EventArgs.Empty );
 
-                    bool click1 = input.LeftButton == MouseButtonState.NewPressed;
-                    bool click2 = input.RightButton == MouseButtonState.NewPressed;
-                    bool click3 = input.MiddleButton == MouseButtonState.NewPressed;
+                    bool leftClick = input.LeftButton == MouseButtonState.NewPressed;
+                    bool rightClick = input.RightButton == MouseButtonState.NewPressed;
+                    bool middleClick = input.MiddleButton == MouseButtonState.NewPressed;
 
-                    if ( click1 || click2 || click3 )
+                    if ( leftClick || rightClick || middleClick )
                     {
                         // One shared args object is reused for every click, so handlers must not
                         // keep a reference to it.
-                        that.clickEventArgs.LeftButton = click1;
-                        that.clickEventArgs.RightButton = click2;
-                        that.clickEventArgs.MiddleButton = click3;
+                        that.clickEventArgs.LeftButton = leftClick;
+                        that.clickEventArgs.RightButton = rightClick;
+                        that.clickEventArgs.MiddleButton = middleClick;
                         that.clickEventArgs.Location = input.Pointer;
                         that.OnClick( that.clickEventArgs );
                     }

@@ -208,17 +208,15 @@ namespace Skylight.UI
             // the same opacity as the base texture, needed for the clipping of the texture.
             // Now run through the texture adjusting it's color, and setting up the transparency.
 
-            // Create a representation of the base texture.
-            Texture2D texBase = baseTexture;
-            int width = texBase.Width;
-            int height = texBase.Height;
+            int width = baseTexture.Width;
+            int height = baseTexture.Height;
 
             // Create a new texture with the supplied base.
-            Texture2D texFlash = new Texture2D(texBase.GraphicsDevice, width, height, false, SurfaceFormat.Color);
+            Texture2D flashTexture = new Texture2D(baseTexture.GraphicsDevice, width, height, false, SurfaceFormat.Color);
 
             // Copy the base texture over.
             Color[] baseColors = new Color[width * height];
-            texBase.GetData<Color>(baseColors);
+            baseTexture.GetData<Color>(baseColors);
 
             // Run through the base texture setting up the pixel colors.
             for (int i = 0; i < baseColors.Length; i++)
@@ -226,9 +224,9 @@ namespace Skylight.UI
                 baseColors[i] = new Color(flashColor.R, flashColor.G, flashColor.B, baseColors[i].A);
             }
 
-            texFlash.SetData<Color>(baseColors);
+            flashTexture.SetData<Color>(baseColors);
 
-            return texFlash;
+            return flashTexture;
         }
 
         #endregion
