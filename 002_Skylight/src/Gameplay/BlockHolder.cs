@@ -402,7 +402,7 @@ namespace Skylight.Gameplay
             }
 
             var blockSprite = Singleton<BlockSprite>.Instance;
-            var blockPosition = GetBlockDrawPosition(this.blockPosition);
+            var drawPosition = GetBlockDrawPosition(this.blockPosition);
 
             // The shadow is offset by (2, 3) with half-alpha black and is drawn before the block,
             // so the block covers it.
@@ -410,10 +410,10 @@ namespace Skylight.Gameplay
             spriteBatch.GraphicsDevice.SetAllTextureFilter(0, TextureFilter.Point);
 
             blockSprite.DrawFlash(spriteBatch, Block.Shape, Block.Rotation,
-                blockPosition + new Vector2(2, 3), scale, new Color(0, 0, 0, 128));
+                drawPosition + new Vector2(2, 3), scale, new Color(0, 0, 0, 128));
             // Holders are greyed out while any block is grabbed; BlockHolderSet sets IsActive.
             blockSprite.Draw(spriteBatch, Block,
-                blockPosition, scale, IsActive ? Color.White : Color.Gray);
+                drawPosition, scale, IsActive ? Color.White : Color.Gray);
 
             spriteBatch.End();
         }
@@ -443,11 +443,11 @@ namespace Skylight.Gameplay
         {
             var blockSprite = Singleton<BlockSprite>.Instance;
             var blockBounds = blockSprite.GetBlockBounds(Block.Shape);
-            var blockPosition = blockSprite.PositionToLeftUpperCorner(position, Block.Shape);
+            var drawPosition = blockSprite.LeftUpperCornerToCenter(position, Block.Shape);
 
-            blockPosition.X += (64 - blockBounds.Width) / 2;
-            blockPosition.Y += (64 - blockBounds.Height) / 2;
-            return blockPosition;
+            drawPosition.X += (64 - blockBounds.Width) / 2;
+            drawPosition.Y += (64 - blockBounds.Height) / 2;
+            return drawPosition;
         }
     }
 }

@@ -65,10 +65,10 @@ namespace Skylight.Gameplay
         }
 
         /// <summary>
-        /// Despite its name, this adds half the bounds size to the position. That lands on the
-        /// point where the bounds centre pivot is drawn.
+        /// Adds half the bounds size to a left upper corner. That lands on the point where the
+        /// bounds centre pivot is drawn.
         /// </summary>
-        public Vector2 PositionToLeftUpperCorner(Vector2 position, BlockShape shape)
+        public Vector2 LeftUpperCornerToCenter(Vector2 position, BlockShape shape)
         {
             var blockBounds = GetBlockBounds(shape);
             var offset = new Vector2(blockBounds.Width / 2, blockBounds.Height / 2);
@@ -165,7 +165,7 @@ namespace Skylight.Gameplay
             var angle = MathHelper.ToRadians(90 * (int)rotation);
             var pivot = new Vector2(8, 8);
             // The tile sheet has one row per shape and one column per size, with 16 px cells.
-            var rect = new Rectangle((int)size * 16, ((int)shape - 1) * 16, 16, 16);
+            var rect = new Rectangle(size * 16, ((int)shape - 1) * 16, 16, 16);
 
             spriteBatch.Draw(tileTexture, new Vector2(x + offsetScale, y + offsetScale),
                 rect, color, angle, pivot, scale, SpriteEffects.None, 0);
@@ -193,7 +193,7 @@ namespace Skylight.Gameplay
                         int size;
                         BlockTile.Decode(tile, out shape, out rotation, out size);
 
-                        sourceRect.X = (int)size * 16;
+                        sourceRect.X = size * 16;
                         sourceRect.Y = ((int)shape - 1) * 16;
 
                         drawPosition.X = position.X + tileHalfSize + (x - viewRectangle.X) * tileSize;

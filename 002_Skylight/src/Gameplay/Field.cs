@@ -280,8 +280,8 @@ namespace Skylight.Gameplay
             Point pt;
             // Floored, so points left of or above the view map outside it. A screen x of 70 maps to
             // column View.Left + 2. Rows are shifted down by the scroll fraction, as in FieldMapToScreen.
-            pt.X = (int)Math.Floor(x / 32f) + View.Left;
-            pt.Y = (int)Math.Floor(y / 32f - ScrollPosition) + View.Top;
+            pt.X = (int)Math.Floor(x / (float)TileSize) + View.Left;
+            pt.Y = (int)Math.Floor(y / (float)TileSize - ScrollPosition) + View.Top;
             return pt;
         }
 
@@ -547,7 +547,7 @@ namespace Skylight.Gameplay
                 float t = (((float)Math.Cos((float)gameTime.TotalGameTime.TotalSeconds * 5.0f)) * 0.5f) + 0.5f;
 
                 // This is a 4 pixel band centred on the line, spanning the 512 pixel view width.
-                drawManager.FillRectangle(new Rectangle(0, line - 2, 512, 4), 
+                drawManager.FillRectangle(new Rectangle(0, line - 2, ViewWidth, 4), 
                     new Color(0.2f, 1.0f, 0.0f, t));
                 drawManager.End();
   

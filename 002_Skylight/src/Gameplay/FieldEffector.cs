@@ -83,9 +83,9 @@ namespace Skylight.Gameplay
             ballSmokeEmitter.AddSmoke(dt, position);
         }
 
-        public void FadeOutBlockEffect(int tile, Vector2 positon)
+        public void FadeOutBlockEffect(int tile, Vector2 position)
         {
-            fadeOutBlockEffect.AddFadeOutBlock(tile, positon);
+            fadeOutBlockEffect.AddFadeOutBlock(tile, position);
         }
 
         /// <summary>
@@ -139,7 +139,7 @@ namespace Skylight.Gameplay
                 {
 
                     texture.SetData(pixels);
-                    // Blend None copies the pixels as they are. The strip the offset leaves
+                    // BlendState.Opaque copies the pixels as they are. The strip the offset leaves
                     // uncovered keeps the old frame's pixels.
                     spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
                     spriteBatch.Draw(texture, shakeOffset, Color.White);

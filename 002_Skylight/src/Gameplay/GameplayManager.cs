@@ -170,28 +170,28 @@ namespace Skylight.Gameplay
 
                             // フィールドロール座標→スクリーン座標
                             var posOnScreen = that.field.FieldMapToScreen(torino.Position);
-                            // Adds the field's horizontal screen offset of 176, the same value as
-                            // field.Position.X, to turn field coordinates into window coordinates.
-                            posOnScreen.X += 176;
-                            posOnScreen.Y += 0;
+                            // Adds the field's screen offset, the same value as field.Position, to
+                            // turn field coordinates into window coordinates.
+                            posOnScreen.X += GameplayScreen.FieldX;
+                            posOnScreen.Y += GameplayScreen.FieldY;
 
                             // 判定範囲 = トリノが占める範囲より一回り広い
                             var rect = new Rectangle(
-                                (int)posOnScreen.X - 32,
-                                (int)posOnScreen.Y - 32,
-                                torino.TiledWidth * 32 + 64,
-                                torino.TiledHeight * 32 + 64);
+                                (int)posOnScreen.X - Field.TileSize,
+                                (int)posOnScreen.Y - Field.TileSize,
+                                torino.TiledWidth * Field.TileSize + 2 * Field.TileSize,
+                                torino.TiledHeight * Field.TileSize + 2 * Field.TileSize);
                             if (rect.Contains(input.Pointer))
                             {
                                 this.rescueArrowPosition = posOnScreen;
                                 // Centres the arrow on the hero horizontally and lifts it its own
                                 // height plus 8 pixels above the hero.
-                                this.rescueArrowPosition.X += torino.TiledWidth * 32 / 2;
+                                this.rescueArrowPosition.X += torino.TiledWidth * Field.TileSize / 2;
                                 this.rescueArrowPosition.X -= that.texRescueArrow.Width / 2;
                                 this.rescueArrowPosition.Y -= that.texRescueArrow.Height + 8;
 
                                 this.rescueRectPosition = posOnScreen;
-                                this.rescueRectPosition.X += torino.TiledWidth * 32 / 2;
+                                this.rescueRectPosition.X += torino.TiledWidth * Field.TileSize / 2;
                                 this.rescueRectPosition.X -= that.texRescueRect.Width / 2;
                                 this.rescueRectPosition.Y -= 8;
 
@@ -298,10 +298,9 @@ namespace Skylight.Gameplay
                     float c = 0.75f + v * 0.25f;
 
                     drawManager.Begin();
-                    // Centres the hurry-up banner over the 512-wide field, which starts at x =
-                    // 176.
+                    // Centres the hurry-up banner over the field.
                     drawManager.SpriteBatch.Draw(that.texHurryup,
-                        new Vector2(176 + (512 - that.texHurryup.Width) / 2, 100 + -v * 5),
+                        new Vector2(GameplayScreen.FieldX + (Field.ViewWidth - that.texHurryup.Width) / 2, 100 + -v * 5),
                         new Color(c, c, c));
                     drawManager.End();
                 }
@@ -566,13 +565,13 @@ namespace Skylight.Gameplay
 
             fieldEffector = new FieldEffector();
             field = new Field(fieldEffector);
-            field.Position = new Vector2(176, 0);
+            field.Position = new Vector2(GameplayScreen.FieldX, GameplayScreen.FieldY);
             actorManager = new ActorManager(this, field);
             stageManager = field.StageManager = new StageManager(difficulty, actorManager);
 
             scoreBoard = new ScoreBoard(this);
             this.ScoreIndicator = new ScoreIndicator(contentManager.Load<SpriteFont>("ScoreBoard/ScoreDigit"));
-            blockHolderSet = new BlockHolderSet(new Vector2(704, 80));
+            blockHolderSet = new BlockHolderSet(new Vector2(GameplayScreen.BlockHolderSetX, GameplayScreen.BlockHolderSetY));
 
             carrier = new BlockCarrier(field, actorManager, blockHolderSet);
             ScoreManager = new ScoreManager(this, scoreBoard);
@@ -585,7 +584,7 @@ namespace Skylight.Gameplay
             // The starting round is clamped to 1..MaxRounds; the pattern cycles every 3 rounds, so
             // round 4 uses pattern 0 again.
             Round = Math.Max(1, Math.Min(startRound, MaxRounds));
-            currentStagePattern = (Round - 1) % 3;
+            currentStagePattern = (Round - 1) % StageManager.MaxPatterns;
             ReadyNewStage(startStageNo);
         }
 
@@ -641,13 +640,13 @@ namespace Skylight.Gameplay
 
             // Stage 5 is the boss stage: the boss is reset, the hero gets boss speed, and blocks
             // are drawn half transparent.
-            if (stageNo == 5)
+            if (stageNo == StageManager.BossStage)
             {
                 boss.Reset();
                 actorManager.Torino.SetSpeedForBoss(this.Difficulty);
             }
 
-            if (stageNo == 5)
+            if (stageNo == StageManager.BossStage)
             {
                 field.BlockTint = new Color(1, 1, 1, 0.5f);
             }
@@ -715,7 +714,7 @@ namespace Skylight.Gameplay
             int nextStage = stageManager.CurrentStageNo + 1;
             // Stages run 0 to 6; after stage 6 the round advances, the pattern cycles, and play
             // wraps to stage 0 via nextStage % 7.
-            if (nextStage == 7)
+            if (nextStage == StageManager.MaxStages)
             {
                 // 99周で終了
                 if (Round == MaxRounds)
@@ -725,10 +724,10 @@ namespace Skylight.Gameplay
                 }
 
                 this.Round++;
-                currentStagePattern = (currentStagePattern + 1) % 3;
+                currentStagePattern = (currentStagePattern + 1) % StageManager.MaxPatterns;
             }
 
-            ReadyNewStage(nextStage % 7);
+            ReadyNewStage(nextStage % StageManager.MaxStages);
         }
 
         /// <summary>
@@ -755,9 +754,7 @@ namespace Skylight.Gameplay
 
         public void AddBonusEggs(int bonus)
         {
-            int newBonusEggs = CalcBonusEggs(bonus);
-
-            this.ScoreManager.Left += newBonusEggs;
+            this.ScoreManager.Left += CalcBonusEggs(bonus);
         }
 
         [Conditional("DEBUG_CONSOLE")]
@@ -873,7 +870,7 @@ namespace Skylight.Gameplay
             // afterwards.
             newViewport.X = (int)field.Position.X;
             newViewport.Y = (int)field.Position.Y;
-            newViewport.Width = 512;
+            newViewport.Width = Field.ViewWidth;
             newViewport.Height = 600;
 
             graphicsDevice.Viewport = newViewport;
@@ -891,7 +888,7 @@ namespace Skylight.Gameplay
             if (carrier.Block != null)
             {
                 screen.ScreenManager.FillRectangle(
-                    new Rectangle(0, 0, 512, 608),
+                    new Rectangle(0, 0, Field.ViewWidth, Field.ViewHeight),
                     new Color(0, 0, 0, 0.20f));
             }
 
@@ -899,27 +896,27 @@ namespace Skylight.Gameplay
             {
                 var drawManager = Singleton<DrawManager>.Instance;
                 {
-                    float y;
+                    float pulseSpeed;
                     // The red edge pulse speeds up threefold once under 30 seconds remain.
                     if (this.PlayTime.TotalSeconds < 30)
                     {
-                        y = 15.0f;
+                        pulseSpeed = 15.0f;
                     }
                     else
                     {
-                        y = 5.0f;
+                        pulseSpeed = 5.0f;
                     }
-                    float x = (float)gameTime.TotalGameTime.TotalSeconds;
-                    float v = (float)Math.Sin(x * y) * 0.5f + 0.5f;
+                    float seconds = (float)gameTime.TotalGameTime.TotalSeconds;
+                    float v = (float)Math.Sin(seconds * pulseSpeed) * 0.5f + 0.5f;
                     Color borderColor = new Color(1, 0, 0, v);
 
                     drawManager.Begin();
 
                     drawManager.FillRectangle(
-                        new Rectangle(0, 0, 2, 608), borderColor);
+                        new Rectangle(0, 0, 2, Field.ViewHeight), borderColor);
 
                     drawManager.FillRectangle(
-                        new Rectangle(510, 0, 2, 608),
+                        new Rectangle(Field.ViewWidth - 2, 0, 2, Field.ViewHeight),
                         borderColor);
 
                     drawManager.End();
@@ -930,11 +927,11 @@ namespace Skylight.Gameplay
                 {
                     Vector2 screenPos = field.FieldMapToScreen(new Vector2(0, blockBreaker.BreakLine));
 
-                    float x = (float)gameTime.TotalGameTime.TotalSeconds;
-                    float v = (float)Math.Cos(x * 5.0f) * 0.5f + 0.5f;
+                    float seconds = (float)gameTime.TotalGameTime.TotalSeconds;
+                    float v = (float)Math.Cos(seconds * 5.0f) * 0.5f + 0.5f;
 
                     drawManager.Begin(BlendState.Additive);
-                    drawManager.FillRectangle(new Rectangle(0, (int)screenPos.Y, 512, 32), new Color(0.5f, 0.9f, 0, v * 0.8f));
+                    drawManager.FillRectangle(new Rectangle(0, (int)screenPos.Y, Field.ViewWidth, Field.TileSize), new Color(0.5f, 0.9f, 0, v * 0.8f));
                     drawManager.End();
                 }
             }

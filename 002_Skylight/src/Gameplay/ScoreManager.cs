@@ -92,10 +92,10 @@ namespace Skylight.Gameplay
 			{
 				// A stage is climbed when the highest step reaches TotalLines; overshoot counts as
 				// zero remaining.
-				int lost = gameplayManager.stageManager.TotalLines - CurrentSteps;
-				if (lost >= 0)
+				int remaining = gameplayManager.stageManager.TotalLines - CurrentSteps;
+				if (remaining >= 0)
 				{
-					return lost;
+					return remaining;
 				}
 				return 0;
 			}

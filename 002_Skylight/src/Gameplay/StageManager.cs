@@ -92,7 +92,7 @@ namespace Skylight.Gameplay
 			if (newLine < 0) return;
 			// This counts rows from the bottom, e.g. ViewTop 200 gives 37. Neither helper reads it
 			// yet.
-			int bottomUpLine = 237 - field.ViewTop;
+			int bottomUpLine = Field.ViewStartRow - field.ViewTop;
 
 			// Blocks must be placed before actors, because actors are only spawned on cells that
 			// are still empty.
@@ -128,7 +128,7 @@ namespace Skylight.Gameplay
 		{
 			// This holds the columns already taken on this line, so two actors never spawn in the
 			// same cell, even when they come from different keys.
-			List<int> tmp = new List<int>();
+			List<int> usedColumns = new List<int>();
 			var ActorAppearances = this.currentStage.Appearances.Where(x => x.Key != "Block");
 			foreach (var ActorAppearance in ActorAppearances)
 			{
@@ -142,14 +142,14 @@ namespace Skylight.Gameplay
 						if (x < 0) continue;
 					}
 
-					if (field[newLine, x] == BlockTile.None && !tmp.Contains(x))
+					if (field[newLine, x] == BlockTile.None && !usedColumns.Contains(x))
 					{
 						// The key is parsed ignoring case, so it has to match an ActorClass member
 						// name. Any other key makes Enum.Parse throw.
 						ActorClass type = (ActorClass)Enum.Parse(typeof(ActorClass), ActorAppearance.Key, true);
 						Actor actor = this.actorManager.AddActor(type);
 						actor.SetFieldMap(x, newLine);
-						tmp.Add(x);
+						usedColumns.Add(x);
 					}
 				}
 			}
@@ -169,7 +169,7 @@ namespace Skylight.Gameplay
 				case AppearanceArea.Center: /* 中央 */ ret = 5 + random.Next(6); break;
 				case AppearanceArea.Right: /* 右側 */ ret = 11 + random.Next(5); break;
 				case AppearanceArea.Side: /* 左右両側 */ if (random.Next(2) == 0) ret = random.Next(5); else ret = 11 + random.Next(5); break; /* 左右どちらか */
-				case AppearanceArea.All: /* 全域 */ ret = random.Next(16); break;
+				case AppearanceArea.All: /* 全域 */ ret = random.Next(Field.Columns); break;
 			}
 
 			return ret;

@@ -168,10 +168,10 @@ namespace Skylight.Gameplay.Actors
                       rect2 = other.CollisionBounds;
             // Field position is scaled by 32 pixels per map unit, which is the 16-pixel tile
             // doubled by DefaultScale; for example position (3, 5) offsets the box by (96, 160).
-            rect1.X += (int)(position.X * 32.0f);
-            rect1.Y += (int)(position.Y * 32.0f);
-            rect2.X += (int)(other.position.X * 32.0f);
-            rect2.Y += (int)(other.position.Y * 32.0f);
+            rect1.X += (int)(position.X * Field.TileSize);
+            rect1.Y += (int)(position.Y * Field.TileSize);
+            rect2.X += (int)(other.position.X * Field.TileSize);
+            rect2.Y += (int)(other.position.Y * Field.TileSize);
 
             bool intersected;
             rect1.Intersects(ref rect2, out intersected);
@@ -217,10 +217,9 @@ namespace Skylight.Gameplay.Actors
                 tiledTopY = (int)Math.Floor(minY),
                 tiledRightX = (int)Math.Floor(maxX + TiledWidth - 1),
                 tiledBottomY = (int)Math.Floor(maxY + TiledHeight - 1);
-            var rectTiledBounds = new Rectangle(
+            return new Rectangle(
                 tiledLeftX, tiledTopY,
                 Math.Abs(tiledRightX - tiledLeftX) + 1, Math.Abs(tiledBottomY - tiledTopY) + 1);
-            return rectTiledBounds;
         }
 
         public virtual void Update(GameTime gameTime)

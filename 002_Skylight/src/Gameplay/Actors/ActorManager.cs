@@ -25,8 +25,7 @@ namespace Skylight.Gameplay.Actors
 
             public Actor Create(ActorClass actorClass)
             {
-                var actor = creators[actorClass]();
-                return actor;
+                return creators[actorClass]();
             }
 
             Dictionary<ActorClass, CreatorDelegate> creators = new Dictionary<ActorClass, CreatorDelegate>();

@@ -150,10 +150,9 @@ namespace Skylight.Gameplay.Actors
         void Smoke()
         {
             Vector2 basePoint = Field.FieldMapToScreen(position);
-            // This aims at the bottom center of the block, taking the factor of 16 as the
-            // on-screen tile size.
-            basePoint.X += TiledWidth * ShakePower * 2f / 2f;
-            basePoint.Y += TiledHeight * ShakePower * 2f;
+            // This aims at the bottom center of the block.
+            basePoint.X += TiledWidth * Field.TileSize / 2f;
+            basePoint.Y += TiledHeight * Field.TileSize;
             Field.Effector.SmokeEffect(0.5f, basePoint);
         }
     }

@@ -132,9 +132,8 @@ namespace Skylight.Gameplay.Actors
         void Smoke()
         {
             Vector2 basePoint = Field.FieldMapToScreen(position);
-            // Unlike Dosun, these offsets use a fixed 16 and not ShakePower (32).
-            basePoint.X += TiledWidth * 16 * 2f / 2f;
-            basePoint.Y += TiledHeight * 16 * 2f;
+            basePoint.X += TiledWidth * Field.TileSize / 2f;
+            basePoint.Y += TiledHeight * Field.TileSize;
             Field.Effector.SmokeEffect(2f, basePoint);
         }
     }

@@ -83,9 +83,9 @@ namespace Skylight.Gameplay.Backgrounds
                 Velocity = new Vector2( 400, 300 ) - Position;
                 // The speed is set so the stone covers the distance to the centre in exactly
                 // Lifetime seconds. For example, 800 units over 4 s gives 200 units per second.
-                float length = Velocity.Length() / Lifetime;
+                float speed = Velocity.Length() / Lifetime;
                 Velocity.Normalize();
-                Velocity *= length;
+                Velocity *= speed;
 
                 ScaleStart = (float)rand.RandomBetween( 0.5, 1.0 );
                 ScaleEnd = (float)rand.RandomBetween( 0.05f, 0.2f );
@@ -156,8 +156,8 @@ namespace Skylight.Gameplay.Backgrounds
             // the screen centre as well as spin.
             blackholeOrigin = VectorHelper.CreateFromAngle( rotation ) * 30 + texBlackhole.GetCenter();
 
-            foreach( var obj in stones )
-                obj.Update( dt );
+            foreach( var stone in stones )
+                stone.Update( dt );
 
             sparkles.Update( gameTime );
         }
@@ -177,8 +177,8 @@ namespace Skylight.Gameplay.Backgrounds
 
             sb.Draw( texBlackhole, new Vector2( 400.0f, 300.0f ), null, new Color( 1.0f, 1.0f, 1.0f, blackholeAlpha ), rotation, blackholeOrigin, 1.0f, SpriteEffects.None, 0.0f );
 
-            foreach( var obj in stones )
-                obj.Draw( sb, texStone, stoneOrigin );
+            foreach( var stone in stones )
+                stone.Draw( sb, texStone, stoneOrigin );
 
             sb.End();
 

@@ -49,11 +49,11 @@ namespace Skylight.Gameplay.Backgrounds
                 Scale = (float)rand.RandomBetween( 0.2, 1.0 );
                 Alpha = Scale * 0.9f;
 
-                // velY is the time to rise 200 past the start height, plus 0 to 5 s of slack, so
+                // fadeTime is the time to rise 200 past the start height, plus 0 to 5 s of slack, so
                 // the fade reaches zero around or after the rainbow leaves. For example, Y = 700
                 // at speed 50 gives 18 to 23 s.
-                float velY = (Position.Y + 200) / Velocity + (float)rand.NextDouble() * 5.0f;
-                AlphaVelocity = Alpha / velY;
+                float fadeTime = (Position.Y + 200) / Velocity + (float)rand.NextDouble() * 5.0f;
+                AlphaVelocity = Alpha / fadeTime;
             }
 
             public void Draw( GameTime gameTime, SpriteBatch sb, Texture2D tex )
@@ -102,10 +102,10 @@ namespace Skylight.Gameplay.Backgrounds
             rainbows = new List<Rainbow>();
             for( int i = 0; i < 5; ++i )
             {
-                var o = new Rainbow();
-                o.Reset();
+                var rainbow = new Rainbow();
+                rainbow.Reset();
 
-                rainbows.Add( o );
+                rainbows.Add( rainbow );
             }
         }
 

@@ -46,10 +46,10 @@ namespace Skylight.Gameplay.Effects
             BlockSprite blockSprite = Singleton<BlockSprite>.Instance;
 
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
-            foreach (var x in tiles)
+            foreach (var tile in tiles)
             {
-                blockSprite.DrawTile(spriteBatch, x.Tile, (int)x.Position.X, (int)x.Position.Y, 2f,
-                    new Color(1f, 1f, 1f, 1f - x.Time / Duration));
+                blockSprite.DrawTile(spriteBatch, tile.Tile, (int)tile.Position.X, (int)tile.Position.Y, 2f,
+                    new Color(1f, 1f, 1f, 1f - tile.Time / Duration));
             }
             spriteBatch.End();
         }
