@@ -31,7 +31,7 @@ namespace Skylight.Screens
 			// InputManager registers itself as a service in its constructor, so it must be
 			// constructed before any screen initializes.
 			this.Input = this.Game.Services.GetService(typeof(InputManager)) as InputManager;
-			if (this.Input == null && this.Input == null) throw new InvalidOperationException("InputManager が登録されていません。");
+			if (this.Input == null) throw new InvalidOperationException("InputManager が登録されていません。");
 			// Each screen gets its own content manager over the shared archive, and UnloadContent
 			// releases only that screen's assets.
 			this.Content = new ArchiveContentManager(this.Game.Services, GlobalContentManager.Archive);
