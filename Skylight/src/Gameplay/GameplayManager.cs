@@ -170,10 +170,9 @@ namespace Skylight.Gameplay
 
                             // フィールドロール座標→スクリーン座標
                             var posOnScreen = that.field.FieldMapToScreen(torino.Position);
-                            // Adds the field's screen offset, the same value as field.Position, to
-                            // turn field coordinates into window coordinates.
-                            posOnScreen.X += GameplayScreen.FieldX;
-                            posOnScreen.Y += GameplayScreen.FieldY;
+                            // Adds the field's screen position to turn field coordinates into window
+                            // coordinates.
+                            posOnScreen += that.field.Position;
 
                             // 判定範囲 = トリノが占める範囲より一回り広い
                             var rect = new Rectangle(
